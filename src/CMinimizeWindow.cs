@@ -36,7 +36,7 @@ namespace DorsaLia
         {
             // While the performance panel shows live charts the timer stays stopped, so the window
             // is never minimized there.
-            if (m_dashboard.getCodeHelperInstance().m_panel_selected == CodeHelper.mPanelSelect.Performance && m_dashboard.getCodeHelperInstance().m_panel_performance == CodeHelper.mPanelPerformance.Charts)
+            if (m_dashboard.getCodeHelperInstance().m_panel_selected == CCodeHelper.mPanelSelect.Performance && m_dashboard.getCodeHelperInstance().m_panel_performance == CCodeHelper.mPanelPerformance.Charts)
             {
                 m_minimize_timer.Stop();
             }

@@ -31,9 +31,8 @@ namespace DorsaLia
 
                         sf = st.GetFrame(1);
 
-                        string strFileName = sf.GetFileName();
-                        // GetFileName returns null without symbols; the exception is swallowed, so
-                        // the message is silently dropped.
+                        // Without symbols there is no file name; the class name stands in for it.
+                        string strFileName = sf.GetFileName() ?? sf.GetMethod().DeclaringType.Name;
                         strFileName = strFileName.Substring(strFileName.LastIndexOf("\\") + 1);
                         string strResult = "DASHBOARD: " + strFileName + "(" + sf.GetFileLineNumber() + ") - " + strMessage;
 

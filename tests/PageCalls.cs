@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using DorsaLia;
+using Microsoft.Win32;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DorsaLia.Tests
+{
+    /// <summary>
+    /// Starts the dashboard as Program does, with DEBUG, and collects what the page receives: each
+    /// call CJavascript makes is printed through DebugPrint to Trace.
+    /// </summary>
+    public class PageCalls : TraceListener
+    {
+        public static readonly string Server = Environment.GetEnvironmentVariable("DORSALIA_SERVER") ?? "http://127.0.0.1:8765/";
+        public static readonly string Record = Environment.GetEnvironmentVariable("DORSALIA_RECORD_DIR") ?? Path.GetTempPath();
+        public static readonly string InstallDirectory = Path.GetDirectoryName(typeof(Dashboard).Assembly.Location);
+
+        private readonly List<string> m_lines = new List<string>();
+        public Dashboard Dashboard;
+
+        /// <summary>
+        /// A fresh registry pointing at the server stand-in, the drives file given (the sample when
+        /// null), then the dashboard.
+        /// </summary>
+        public PageCalls(string drives = null, params string[] args)
+        {
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\NORVENOR\DorsaLia", false);
+            Registry.SetValue(@"HKEY_CURRENT_USER\Software\NORVENOR\DorsaLia", "SERVERURL", Server);
+            Registry.SetValue(@"HKEY_CURRENT_USER\Software\NORVENOR\DorsaLia", "MARKETOURL", Server + "marketo/");
+            Environment.SetEnvironmentVariable("DORSALIA_DRIVES", drives);
+            Directory.SetCurrentDirectory(Record);
+            Trace.Listeners.Add(this);
+            Dashboard = new Dashboard(new[] { "DEBUG" }.Concat(args).ToArray());
+        }
+
+        /// <summary>
+        /// A drives file written from lines, for a test's own drives.
+        /// </summary>
+        public static string DrivesFile(params string[] lines)
+        {
+            string file = Path.Combine(Record, "test_drives.txt");
+            File.WriteAllLines(file, lines);
+            return file;
+        }
+
+        public override void Write(string message) { WriteLine(message); }
+
+        public override void WriteLine(string message)
+        {
+            lock (m_lines)
+            {
+                m_lines.Add(message.Substring(message.IndexOf(" - ") + 3));
+            }
+        }
+
+        public string[] Lines
+        {
+            get { lock (m_lines) { return m_lines.ToArray(); } }
+        }
+
+        public void Clear()
+        {
+            lock (m_lines) { m_lines.Clear(); }
+        }
+
+        /// <summary>
+        /// The first line printed that starts with start and holds every one of parts, waiting up
+        /// to seconds for it.
+        /// </summary>
+        public string WaitFor(string start, params string[] parts)
+        {
+            return WaitFor(20, start, parts);
+        }
+
+        public string WaitFor(int seconds, string start, params string[] parts)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            do
+            {
+                string line = Lines.FirstOrDefault(l => l.StartsWith(start) && parts.All(p => l.Contains(p)));
+                if (line != null)
+                {
+                    return line;
+                }
+                Thread.Sleep(50);
+            } while (DateTime.Now < end);
+            throw new Xunit.Sdk.XunitException("The page never received " + start + " with " + string.Join(", ", parts) + "; it received:\n" + string.Join("\n", Lines));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            Trace.Listeners.Remove(this);
+            base.Dispose(disposing);
+        }
+    }
+}
