@@ -11,6 +11,7 @@ namespace DorsaLia
         private string model;
         private string serial;
         int m_ret = 0;
+        Thread m_thread;
 
         [System.Runtime.InteropServices.DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true)] 
         private static extern bool SetDllDirectory(string lpPathName);
@@ -50,11 +51,22 @@ namespace DorsaLia
                 return;
             }
 
-            Thread thread = new System.Threading.Thread(new System.Threading.ThreadStart(() =>
+            m_thread = new System.Threading.Thread(new System.Threading.ThreadStart(() =>
             {
                 automaticTrimWorker_DoWork();
             }));
-            thread.Start();
+            m_thread.Start();
+        }
+
+        /// <summary>
+        /// Returns once the work has ended, at once when the constructor returned early.
+        /// </summary>
+        public void Wait()
+        {
+            if (m_thread != null)
+            {
+                m_thread.Join();
+            }
         }
 
         private void automaticTrimWorker_DoWork()
@@ -127,14 +139,14 @@ namespace DorsaLia
 					trimLog.AppendLine("drive was not found.");
 				}
                 
-		        File.AppendAllText(System.Windows.Forms.Application.StartupPath + "\\trimLog.txt",trimLog.ToString());
+		        File.AppendAllText(Path.Combine(System.Windows.Forms.Application.StartupPath, "trimLog.txt"),trimLog.ToString());
                 System.Windows.Forms.Application.Exit();
              }
              catch (Exception ex)
              {
                  trimLog.AppendLine("trim failed.");
                  trimLog.AppendLine(ex.Message);
-			     File.AppendAllText(System.Windows.Forms.Application.StartupPath + "\\trimLog.txt",trimLog.ToString());
+			     File.AppendAllText(Path.Combine(System.Windows.Forms.Application.StartupPath, "trimLog.txt"),trimLog.ToString());
                  System.Windows.Forms.Application.Exit();
              }
         }

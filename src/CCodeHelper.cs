@@ -54,15 +54,12 @@ namespace DorsaLia
         }
 
         /// <summary>
-        /// Writes the embedded resource into dir under its own name. Backslashes in dir are taken as
-        /// folder separators, so "E:\DorsaLia" is the folder DorsaLia inside E: on every system.
+        /// Writes the embedded resource into dir under its own name; true on success.
         /// </summary>
         public bool ExtractResource(string name, string dir)
         {
             try
             {
-                dir = dir.Replace('\\', Path.DirectorySeparatorChar);
-                Directory.CreateDirectory(dir);
                 using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(name))
                 using (FileStream file = File.Create(Path.Combine(dir, name)))
                 {

@@ -523,9 +523,11 @@ namespace DorsaLia
 					{
 						strValue += "6,";
 					}
-					// Removing the last character is guarded by wordValue != 0, yet if only bits 7
-					// and up are set strValue is still empty here and Remove would throw.
-					strValue = strValue.Remove(strValue.Length - 1, 1);
+					// Only bits 7 and up set leaves no mode listed and nothing to remove.
+					if (strValue.Length > 0)
+					{
+						strValue = strValue.Remove(strValue.Length - 1, 1);
+					}
 				}
 				addSummaryRow(88, WORD88, strValue);
 

@@ -126,6 +126,10 @@ namespace DorsaLia
             // mainForm to be ready.
             m_dashboard = mainForm;
             m_info = new CLightBox.light_box_info();
+            if (m_dashboard.getRegHelperInstance().GetValueKey("MARKETOURL") != String.Empty)
+            {
+                m_marketo_url = m_dashboard.getRegHelperInstance().GetValueKey("MARKETOURL");
+            }
             m_current_email_reg = m_dashboard.getRegHelperInstance().GetValueKey(m_current_email_string);
             m_current_user_id_reg = m_dashboard.getRegHelperInstance().GetIntValueKey(m_current_user_id_string);
             if (m_current_email_reg != String.Empty && m_current_user_id_reg > 0)
@@ -773,7 +777,7 @@ namespace DorsaLia
             String textEula = "";
             // The licence file is named after the current culture. If it is missing, the panel
             // shows only the OK button.
-            String strFile = m_dashboard.getRegHelperInstance().GetInstallDirectory() + "eula\\" + m_dashboard.getCurrentCulture() + "-eula.html";
+            String strFile = Path.Combine(m_dashboard.getRegHelperInstance().GetInstallDirectory(), "eula", m_dashboard.getCurrentCulture() + "-eula.html");
             if (File.Exists(strFile))
             {
                 textEula = File.ReadAllText(strFile);

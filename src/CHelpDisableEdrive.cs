@@ -136,7 +136,7 @@ namespace DorsaLia
                     {
                         break;
                     }
-                    m_usb_directory = strLetter + "\\" + m_dashboard.strApplicationName;
+                    m_usb_directory = strLetter + Path.DirectorySeparatorChar + m_dashboard.strApplicationName;
                     valid = true;
                     break;
                 }

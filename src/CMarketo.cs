@@ -75,8 +75,8 @@ namespace DorsaLia
 
         private const string    m_current_email_reg     = "CurrentEmail";
         
-        private const string m_identity_url             = "https://marketing-api.example/identity/";
-        private const string m_rest_url                 = "https://marketing-api.example/";
+        private string       m_identity_url             = "https://marketing-api.example/identity/";
+        private string       m_rest_url                 = "https://marketing-api.example/";
         private const string m_leads_url                = "rest/v1/leads.json";
         private const string m_current_user_id_string   = @"user_id";
 
@@ -102,6 +102,14 @@ namespace DorsaLia
         {
             m_dashboard         = mainForm;
             m_is_token_expired  = true;
+
+            // The registry value MARKETOURL points the program at another marketing service.
+            string marketo_url  = m_dashboard.getRegHelperInstance().GetValueKey("MARKETOURL");
+            if (marketo_url != string.Empty)
+            {
+                m_rest_url      = marketo_url;
+                m_identity_url  = marketo_url + "identity/";
+            }
             m_is_processing     = false;
 
             m_token_timer               = new Timer();
@@ -280,6 +288,7 @@ namespace DorsaLia
                 catch ( Exception exc18 )
                 {
                     string error_string = exc18.ToString();                    
+                    m_is_processing = false;
                     return false;
                 }
             }
@@ -293,8 +302,8 @@ namespace DorsaLia
                 m_dashboard.getRegHelperInstance().SetIntValueKey(m_user_id_key, m_current_user_id);
             }
 
-            // Reached on success, on a failed service reply and on an empty address, but the catch
-            // above returns first and leaves m_is_processing set.
+            // Reached on success, on a failed service reply and on an empty address; the catch above
+            // clears the flag itself.
             m_is_processing = false;
 
             return success;

@@ -26,15 +26,18 @@ namespace DorsaLia
                                                     {
                                                         "firmwareUpdate", 
                                                         "secureErase",
-                                                        "sanitize"},
+                                                        "sanitize",
+                                                        "cryptoErase"},
                                                     {
                                                         "smart",
+                                                        "",
                                                         "",
                                                         ""
                                                     },
                                                     {
                                                         "driveDetails",
                                                         "systemDetails",
+                                                        "",
                                                         ""
                                                     }
                                                     };
@@ -47,15 +50,18 @@ namespace DorsaLia
                                                     {
                                                         true, 
                                                         true,
+                                                        true,
                                                         true},
                                                     {
                                                         true,
+                                                        false,
                                                         false,
                                                         false
                                                     },
                                                     {
                                                         true,
                                                         true,
+                                                        false,
                                                         false
                                                     }
                                                     };
@@ -66,7 +72,9 @@ namespace DorsaLia
                                                     {
                                                         "generateReport"},
                                                     {
-                                                        "aboutDashboard"}
+                                                        "aboutDashboard"},
+                                                    {
+                                                        "disableEdrive"}
                                                     };
         public static bool[,] mHelpEnable = new bool[,] { 
                                                     {
@@ -74,6 +82,8 @@ namespace DorsaLia
                                                     {
                                                         true},
                                                      {
+                                                        true},
+                                                    {
                                                         true}
                                                     };
         private static string[,] mSettings = new string[,] { 
@@ -133,6 +143,7 @@ namespace DorsaLia
             mHelpEnable[0, 0] = true;
             mHelpEnable[1, 0] = true;
             mHelpEnable[2, 0] = true;
+            mHelpEnable[3, 0] = true;
 
             mToolsEnable[0, 0] = true;
             mToolsEnable[1, 0] = true;
@@ -143,6 +154,7 @@ namespace DorsaLia
             mToolsEnable[0, 2] = true;
             mToolsEnable[1, 2] = true;
             mToolsEnable[2, 2] = true;
+            mToolsEnable[0, 3] = true;
 
             mPerformanceEnable[0, 0] = true;
             mPerformanceEnable[1, 0] = true;
@@ -176,6 +188,7 @@ namespace DorsaLia
                         mToolsEnable[0, 0] = false;
                         mToolsEnable[0, 1] = false;
                         mToolsEnable[0, 2] = false;
+                        mToolsEnable[0, 3] = false;
                     }
    
                 }
@@ -249,9 +262,9 @@ namespace DorsaLia
 
         /// <summary>
         /// iSelected counts only the non-empty cells, in row-major order. For example, in tools,
-        /// "smart" is index 3. The selected button is drawn without a link, even if it is disabled.
+        /// "smart" is index 4. The selected button is drawn without a link, even if it is disabled.
         /// Each button adds 28px to the top offset and each group adds 35px after it, so the tools
-        /// titles sit at 0, 119 and 182.
+        /// titles sit at 0, 147 and 210.
         /// </summary>
         private string buildMenu(int iSelected,mPanelMenu menu)
         {

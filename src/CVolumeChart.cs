@@ -74,9 +74,8 @@ namespace DorsaLia
             double dFreeSpace = (double)cur_di.VolumeInfos[index].TotalNumberOfFreeBytes / dTogb;
             double dTotalSpace = (double)cur_di.VolumeInfos[index].TotalNumberOfBytes / dTogb;
             // The free share of this volume's own size, for example 50 GB free of 200 GB gives
-            // 25.0. A zero-byte volume divides by zero here, and the percent string is then built
-            // from NaN.
-            double dDangerPercentType2 = 100 * dFreeSpace / dTotalSpace;
+            // 25.0; a zero-byte volume has no free share.
+            double dDangerPercentType2 = (dTotalSpace > 0) ? 100 * dFreeSpace / dTotalSpace : 0;
 
             //이 볼륨의 파일 시스템: <FILE_SYSTEM/><br />용량 <FREE_SIZE/>GB(<FREE_PERCENT/>%) / <TOTAL_SIZE/>GB
             string strText = m_dashboard.getText("volume_chart_file_system");

@@ -59,10 +59,10 @@ namespace DorsaLia
             string strResource = "";
 
             string appPath = m_dashboard.getRegHelperInstance().GetInstallDirectory();
-            // The file name is built from the culture code, for example "eula\fr-FR-eula.html"
+            // The file name is built from the culture code, for example "eula/fr-FR-eula.html"
             // under the install directory. If the file is absent, the <EULA/> tag stays in the
             // markup unreplaced.
-            string eula_file = appPath + "eula\\" + m_dashboard.getCurrentCulture() + "-eula.html";
+            string eula_file = Path.Combine(appPath, "eula", m_dashboard.getCurrentCulture() + "-eula.html");
 
             if (File.Exists(eula_file))
             {

@@ -39,8 +39,8 @@ namespace DorsaLia
                     // Any TRIM argument skips the dashboard and the single-instance check.
                     startApplication = false;
                     AutomaticTrimWorker worker = new AutomaticTrimWorker( model, serialnumber );
-
-                    
+                    // The process ends once the worker has, whether it trimmed or returned early.
+                    worker.Wait();
                 }
             }
 
@@ -60,12 +60,6 @@ namespace DorsaLia
                 // Keeps the mutex reachable until the dashboard closes, so the collector cannot
                 // release the single-instance lock while the window is still open.
                 GC.KeepAlive( mutex );
-            }
-            else
-            {
-                // A message loop with no form keeps the trim process alive. The worker created
-                // above must end it, since no window close will.
-                Application.Run();
             }
         }
     }
