@@ -107,13 +107,13 @@ namespace DorsaLia
                     return true;
                 }
                 error = e.Message;
-                return false;
             }
             catch (Exception e)
             {
                 error = e.Message;
-                return false;
             }
+            m_dashboard.getDebugPrintInstance().print("IsConnectionAvailable: " + url + ": " + error);
+            return false;
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using DorsaLia;
 using Microsoft.Win32;
 using Xunit;
@@ -37,6 +38,9 @@ namespace DorsaLia.Tests
             Environment.SetEnvironmentVariable("DORSALIA_DRIVES", drives);
             Directory.SetCurrentDirectory(Record);
             Trace.Listeners.Add(this);
+            // Without the window's message loop, downloads complete on pool threads instead.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            SynchronizationContext.SetSynchronizationContext(null);
             Dashboard = new Dashboard(new[] { "DEBUG" }.Concat(args).ToArray());
         }
 
@@ -48,6 +52,23 @@ namespace DorsaLia.Tests
             string file = Path.Combine(Record, "test_drives.txt");
             File.WriteAllLines(file, lines);
             return file;
+        }
+
+        /// <summary>
+        /// Waits up to 20 seconds for file to hold text.
+        /// </summary>
+        public static string WaitForFile(string file, string text)
+        {
+            for (int i = 0; i < 200; i++)
+            {
+                string content = File.Exists(file) ? File.ReadAllText(file) : "";
+                if (content.Contains(text))
+                {
+                    return content;
+                }
+                Thread.Sleep(100);
+            }
+            throw new Xunit.Sdk.XunitException(file + " never held " + text);
         }
 
         public override void Write(string message) { WriteLine(message); }
