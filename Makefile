@@ -23,7 +23,8 @@ build:
 	  gcc -shared -fPIC -O2 -o $$dir/libwinstub.so stubs/windows/winstub.c && \
 	  cp stubs/engine/drives.txt $$dir/ || exit 1; \
 	done
-	mkdir -p "$(RECORD)/E:" "$(RECORD)/F:"
+	mkdir -p "$(RECORD)/E:" "$(RECORD)/F:" stubs/server/files/dashboard/setup
+	mcs -nologo -out:stubs/server/files/dashboard/setup/DorsaLiaSetup.exe stubs/server/setup/DorsaLiaSetup.cs
 
 server-start:
 	python3 stubs/server/server.py $(PORT) --record "$(RECORD)" 2>"$(RECORD)/server.log" & echo $$! > "$(RECORD)/server.pid"

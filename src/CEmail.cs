@@ -158,6 +158,9 @@ namespace DorsaLia
                         streamWriter.Close();
 
                         var httpResponse = (HttpWebResponse)request.GetResponse();
+                        // Closed at once, or the connection stays taken and later requests to the
+                        // server wait for it.
+                        httpResponse.Close();
                         if (httpResponse.StatusCode == System.Net.HttpStatusCode.OK)
                         {
                             return;

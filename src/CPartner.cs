@@ -49,7 +49,7 @@ namespace DorsaLia
                 {
                     Directory.CreateDirectory(m_output_directory);
                 }
-                m_output_directory += "\\";
+                m_output_directory += Path.DirectorySeparatorChar;
             }
             m_output_isv = m_output_directory + ISV_NAME;
         }

@@ -401,14 +401,22 @@ namespace DorsaLia
         }
 
         /// <summary>
-        /// Hands url to the system's browser.
+        /// Hands url to the system's browser: through the shell on Windows, through xdg-open
+        /// elsewhere, since mono's shell start does not reach it.
         /// </summary>
         private void openUrl(string url)
         {
             m_debug_print.print("Open " + url);
             try
             {
-                Process.Start(url);
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                {
+                    Process.Start("xdg-open", "\"" + url + "\"");
+                }
+                else
+                {
+                    Process.Start(url);
+                }
             }
             catch (Exception e)
             {

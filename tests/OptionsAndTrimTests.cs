@@ -51,7 +51,7 @@ namespace DorsaLia.Tests
         [Fact]
         public void AStartWithMinimizedOpensTheWindowMinimized()
         {
-            using (PageCalls page = new PageCalls(null, "MINIMIZED"))
+            using (PageCalls page = new PageCalls(null, null, "MINIMIZED"))
             {
                 Assert.Equal(FormWindowState.Minimized, page.Dashboard.WindowState);
             }

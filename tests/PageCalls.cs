@@ -30,11 +30,11 @@ namespace DorsaLia.Tests
         /// A fresh registry pointing at the server stand-in, the drives file given (the sample when
         /// null), then the dashboard.
         /// </summary>
-        public PageCalls(string drives = null, params string[] args)
+        public PageCalls(string drives = null, string server = null, params string[] args)
         {
             Registry.CurrentUser.DeleteSubKeyTree(@"Software\NORVENOR\DorsaLia", false);
-            Registry.SetValue(@"HKEY_CURRENT_USER\Software\NORVENOR\DorsaLia", "SERVERURL", Server);
-            Registry.SetValue(@"HKEY_CURRENT_USER\Software\NORVENOR\DorsaLia", "MARKETOURL", Server + "marketo/");
+            Registry.SetValue(@"HKEY_CURRENT_USER\Software\NORVENOR\DorsaLia", "SERVERURL", server ?? Server);
+            Registry.SetValue(@"HKEY_CURRENT_USER\Software\NORVENOR\DorsaLia", "MARKETOURL", (server ?? Server) + "marketo/");
             Environment.SetEnvironmentVariable("DORSALIA_DRIVES", drives);
             Directory.SetCurrentDirectory(Record);
             Trace.Listeners.Add(this);
@@ -69,6 +69,17 @@ namespace DorsaLia.Tests
                 Thread.Sleep(100);
             }
             throw new Xunit.Sdk.XunitException(file + " never held " + text);
+        }
+
+        /// <summary>
+        /// Runs the window as Program does, on a thread of its own with a message loop; Dispose
+        /// closes it.
+        /// </summary>
+        public void Show()
+        {
+            Thread window = new Thread(() => Application.Run(Dashboard));
+            window.SetApartmentState(ApartmentState.STA);
+            window.Start();
         }
 
         public override void Write(string message) { WriteLine(message); }
@@ -118,6 +129,10 @@ namespace DorsaLia.Tests
         protected override void Dispose(bool disposing)
         {
             Trace.Listeners.Remove(this);
+            if (Dashboard.IsHandleCreated)
+            {
+                Dashboard.Invoke(new Action(Dashboard.Close));
+            }
             base.Dispose(disposing);
         }
     }

@@ -36,7 +36,10 @@ namespace DorsaLia.Tests
                     string body = answer(context.Request);
                     context.Response.StatusCode = (body == null) ? 500 : 200;
                     byte[] bytes = Encoding.UTF8.GetBytes(body ?? "");
-                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    if (context.Request.HttpMethod != "HEAD")
+                    {
+                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    }
                     context.Response.Close();
                 }
             }) { IsBackground = true }.Start();
