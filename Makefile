@@ -34,7 +34,7 @@ server-stop:
 	-kill `cat "$(RECORD)/server.pid"` 2>/dev/null; rm -f "$(RECORD)/server.pid"
 
 test: build server-start
-	$(MONO_ENV) DORSALIA_SERVER="$(SERVER)" xvfb-run -a mono $(XUNIT) $(TEST_OUT)/DorsaLia.Tests.dll -noshadow -parallel none; \
+	$(MONO_ENV) DORSALIA_SERVER="$(SERVER)" xvfb-run -a mono $(XUNIT) $(TEST_OUT)/DorsaLia.Tests.dll -noshadow -noappdomain -parallel none; \
 	  status=$$?; $(MAKE) -s server-stop; exit $$status
 
 start: build server-start
