@@ -11,7 +11,7 @@ SERVER    := http://127.0.0.1:$(PORT)/
 RECORD    ?= $(CURDIR)/record
 XUNIT     := $(HOME)/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
 MONO_ENV  := PATH="$(CURDIR)/stubs/bin:$$PATH" DORSALIA_RECORD_DIR="$(RECORD)"
-REGISTRY  := HKEY_CURRENT_USER\\Software\\NORVENOR\\DorsaLia
+REGISTRY  := HKEY_CURRENT_USER\Software\NORVENOR\DorsaLia
 
 .PHONY: build test start server-start server-stop
 
@@ -28,7 +28,7 @@ build:
 
 server-start:
 	python3 stubs/server/server.py $(PORT) --record "$(RECORD)" 2>"$(RECORD)/server.log" & echo $$! > "$(RECORD)/server.pid"
-	sleep 1
+	sleep 1; kill -0 `cat "$(RECORD)/server.pid"` || { cat "$(RECORD)/server.log"; exit 1; }
 
 server-stop:
 	-kill `cat "$(RECORD)/server.pid"` 2>/dev/null; rm -f "$(RECORD)/server.pid"
