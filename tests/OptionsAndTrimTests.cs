@@ -110,11 +110,14 @@ namespace DorsaLia.Tests
         public void TrimDefragsTheDrivesVolumesAndRecordsTheRun()
         {
             string defrag = Path.Combine(PageCalls.Record, "Defrag.log");
+            string dllDirectory = Path.Combine(PageCalls.Record, "SetDllDirectory.log");
             File.Delete(defrag);
+            File.Delete(dllDirectory);
             Registry.CurrentUser.DeleteSubKeyTree(@"Software\NORVENOR\DorsaLia", false);
             string log = trim(null, "TRIM", "model=\"NORVENOR SSD 860 EVO 500GB\"", "SERIAL=NV860E500002");
             Assert.Equal("J: K: -O -H", File.ReadAllText(defrag).Trim());
             Assert.Contains("trim completed successfuly.", log);
+            Assert.Equal(PageCalls.InstallDirectory + "/", File.ReadAllText(dllDirectory).Trim());
             DateTime last = DateTime.Parse((string)Registry.GetValue(@"HKEY_CURRENT_USER\Software\NORVENOR\DorsaLia", "ATLR_NV860E500002", ""));
             Assert.True(DateTime.Now - last < TimeSpan.FromMinutes(1));
         }
