@@ -128,9 +128,10 @@ namespace DorsaLia
             Controls.Add(m_browser);
 
             m_reg_helper.Init(this);
-            if (m_reg_helper.GetValueKey(m_reg_server_url) != "")
+            string serverUrl = m_reg_helper.GetValueKey(m_reg_server_url);
+            if (serverUrl != "")
             {
-                m_server_url = m_reg_helper.GetValueKey(m_reg_server_url);
+                m_server_url = serverUrl;
             }
             m_code_helper.init(this);
             m_culture = m_reg_helper.GetValueKey(m_reg_culture);
@@ -518,20 +519,26 @@ namespace DorsaLia
             navDone();
         }
 
+        /// <summary>
+        /// A menu entry: selected in its menu, with its panel shown.
+        /// </summary>
+        private void showEntry(CPanelMenu.mPanelMenu menu, int index, Action showPanel)
+        {
+            showMenu(menu, index);
+            showPanel();
+            navDone();
+        }
+
         public void NavperfMon()
         {
             m_code_helper.m_panel_performance = CCodeHelper.mPanelPerformance.Charts;
-            showMenu(CPanelMenu.mPanelMenu.Performance, 0);
-            m_javascript.PutInnerJS("PerformanceSubPanel", "");
-            navDone();
+            showEntry(CPanelMenu.mPanelMenu.Performance, 0, () => m_javascript.PutInnerJS("PerformanceSubPanel", ""));
         }
 
         public void Navtrim()
         {
             m_code_helper.m_panel_performance = CCodeHelper.mPanelPerformance.Trim;
-            showMenu(CPanelMenu.mPanelMenu.Performance, 1);
-            m_javascript.PutInnerJS("PerformanceSubPanel", "");
-            navDone();
+            showEntry(CPanelMenu.mPanelMenu.Performance, 1, () => m_javascript.PutInnerJS("PerformanceSubPanel", ""));
         }
 
         /// <summary>
@@ -539,9 +546,7 @@ namespace DorsaLia
         /// </summary>
         private void showEmptyTool(int index)
         {
-            showMenu(CPanelMenu.mPanelMenu.Tools, index);
-            m_javascript.PutInnerJS("ToolsSubPanel", "");
-            navDone();
+            showEntry(CPanelMenu.mPanelMenu.Tools, index, () => m_javascript.PutInnerJS("ToolsSubPanel", ""));
         }
 
         public void NavfirmwareUpdate() { showEmptyTool(0); }
@@ -549,69 +554,15 @@ namespace DorsaLia
         public void Navsanitize() { showEmptyTool(2); }
         public void Navsmart() { showEmptyTool(4); }
         public void NavsystemDetails() { showEmptyTool(6); }
-
-        public void NavcryptoErase()
-        {
-            showMenu(CPanelMenu.mPanelMenu.Tools, 3);
-            m_crypto_erase.showMain();
-            navDone();
-        }
-
-        public void NavdriveDetails()
-        {
-            showMenu(CPanelMenu.mPanelMenu.Tools, 5);
-            m_drive_details.showMain(false);
-            navDone();
-        }
-
-        public void NavonlineSupport()
-        {
-            showMenu(CPanelMenu.mPanelMenu.Help, 0);
-            m_help_online_support.showMain();
-            navDone();
-        }
-
-        public void NavgenerateReport()
-        {
-            showMenu(CPanelMenu.mPanelMenu.Help, 1);
-            m_help_generate_report.showMain();
-            navDone();
-        }
-
-        public void NavaboutDashboard()
-        {
-            showMenu(CPanelMenu.mPanelMenu.Help, 2);
-            m_help_about.showMain();
-            navDone();
-        }
-
-        public void NavdisableEdrive()
-        {
-            showMenu(CPanelMenu.mPanelMenu.Help, 3);
-            m_help_disable_edrive.showMain();
-            navDone();
-        }
-
-        public void NavapplicationUpdate()
-        {
-            showMenu(CPanelMenu.mPanelMenu.Settings, 0);
-            m_application_update.showMain();
-            navDone();
-        }
-
-        public void Navoptions()
-        {
-            showMenu(CPanelMenu.mPanelMenu.Settings, 1);
-            m_options.showMain();
-            navDone();
-        }
-
-        public void NavemailAlerts()
-        {
-            showMenu(CPanelMenu.mPanelMenu.Settings, 2);
-            m_email_alerts.showMain();
-            navDone();
-        }
+        public void NavcryptoErase() { showEntry(CPanelMenu.mPanelMenu.Tools, 3, m_crypto_erase.showMain); }
+        public void NavdriveDetails() { showEntry(CPanelMenu.mPanelMenu.Tools, 5, () => m_drive_details.showMain(false)); }
+        public void NavonlineSupport() { showEntry(CPanelMenu.mPanelMenu.Help, 0, m_help_online_support.showMain); }
+        public void NavgenerateReport() { showEntry(CPanelMenu.mPanelMenu.Help, 1, m_help_generate_report.showMain); }
+        public void NavaboutDashboard() { showEntry(CPanelMenu.mPanelMenu.Help, 2, m_help_about.showMain); }
+        public void NavdisableEdrive() { showEntry(CPanelMenu.mPanelMenu.Help, 3, m_help_disable_edrive.showMain); }
+        public void NavapplicationUpdate() { showEntry(CPanelMenu.mPanelMenu.Settings, 0, m_application_update.showMain); }
+        public void Navoptions() { showEntry(CPanelMenu.mPanelMenu.Settings, 1, m_options.showMain); }
+        public void NavemailAlerts() { showEntry(CPanelMenu.mPanelMenu.Settings, 2, m_email_alerts.showMain); }
 
         #endregion
 
