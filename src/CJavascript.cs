@@ -17,8 +17,8 @@ namespace DorsaLia
         }
 
         /// <summary>
-        /// Calls the page function of that name with args; CLightBox and CTooltips call the page
-        /// through here too.
+        /// Calls the page function of that name with args, unless the window is closed; CLightBox
+        /// and CTooltips call the page through here too.
         /// </summary>
         public void invokeJS(string function, params object[] args)
         {
@@ -32,9 +32,16 @@ namespace DorsaLia
             };
             if (m_dashboard.InvokeRequired)
             {
-                m_dashboard.BeginInvoke(call);
+                try
+                {
+                    m_dashboard.BeginInvoke(call);
+                }
+                catch (InvalidOperationException)
+                {
+                    // The window is closed, and its page with it: nothing to send.
+                }
             }
-            else
+            else if (!m_dashboard.IsDisposed)
             {
                 call();
             }

@@ -754,10 +754,17 @@ namespace DorsaLia
 
             if (isInsideOutputDirectory(filePath) && File.Exists(filePath))
             {
-                using (StreamReader fs_reader = new StreamReader(filePath))
+                try
                 {
-                    string text = fs_reader.ReadToEnd();
-                    return text;
+                    using (StreamReader fs_reader = new StreamReader(filePath))
+                    {
+                        string text = fs_reader.ReadToEnd();
+                        return text;
+                    }
+                }
+                catch (IOException)
+                {
+                    // Still being downloaded: no text yet, as before the file exists.
                 }
             }
 

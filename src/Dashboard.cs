@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Diagnostics;
 using System.Globalization;
+using System.Net;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -37,6 +38,10 @@ namespace DorsaLia
         /// </summary>
         private const string m_reg_server_url = "SERVERURL";
         private const string m_reg_culture = "Culture";
+        /// <summary>
+        /// Connections a program may hold to one host at a time (2 by default).
+        /// </summary>
+        private const int m_connections_per_host = 10;
 
         public string m_server_url = "http://dashboard-downloads.example/";
         public string m_server_folder = "dashboard/";
@@ -109,6 +114,9 @@ namespace DorsaLia
         /// </summary>
         public Dashboard(string[] args)
         {
+            // Under mono the downloads started here finish on the window's thread; a check such as
+            // IsConnectionAvailable that holds this thread meanwhile needs a connection of its own.
+            ServicePointManager.DefaultConnectionLimit = m_connections_per_host;
             StringDictionary arguments = CommonUtils.parseArguments(args);
             if (arguments.ContainsKey("DEBUG"))
             {

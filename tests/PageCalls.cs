@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -27,10 +28,42 @@ namespace DorsaLia.Tests
         public Dashboard Dashboard;
 
         /// <summary>
+        /// The one STA thread that runs the windows, as Program's main thread does. Mono's window
+        /// context posts to the thread that first touched it, so this thread touches it first.
+        /// </summary>
+        private static readonly BlockingCollection<Action> m_window_jobs = new BlockingCollection<Action>();
+
+        static PageCalls()
+        {
+            ManualResetEvent ready = new ManualResetEvent(false);
+            Thread window = new Thread(() =>
+            {
+                WindowsFormsSynchronizationContext.AutoInstall = true;
+                ready.Set();
+                foreach (Action job in m_window_jobs.GetConsumingEnumerable())
+                {
+                    job();
+                }
+            });
+            window.IsBackground = true;
+            window.SetApartmentState(ApartmentState.STA);
+            window.Start();
+            ready.WaitOne();
+        }
+
+        /// <summary>
         /// A fresh registry pointing at the server stand-in, the drives file given (the sample when
         /// null), then the dashboard.
         /// </summary>
-        public PageCalls(string drives = null, string server = null, params string[] args)
+        public PageCalls(string drives = null, string server = null, params string[] args) : this(drives, server)
+        {
+            // Without the window's message loop, downloads complete on pool threads instead.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            SynchronizationContext.SetSynchronizationContext(null);
+            Dashboard = new Dashboard(new[] { "DEBUG" }.Concat(args).ToArray());
+        }
+
+        private PageCalls(string drives, string server)
         {
             Registry.CurrentUser.DeleteSubKeyTree(@"Software\NORVENOR\DorsaLia", false);
             Registry.SetValue(@"HKEY_CURRENT_USER\Software\NORVENOR\DorsaLia", "SERVERURL", server ?? Server);
@@ -38,10 +71,6 @@ namespace DorsaLia.Tests
             Environment.SetEnvironmentVariable("DORSALIA_DRIVES", drives);
             Directory.SetCurrentDirectory(Record);
             Trace.Listeners.Add(this);
-            // Without the window's message loop, downloads complete on pool threads instead.
-            WindowsFormsSynchronizationContext.AutoInstall = false;
-            SynchronizationContext.SetSynchronizationContext(null);
-            Dashboard = new Dashboard(new[] { "DEBUG" }.Concat(args).ToArray());
         }
 
         /// <summary>
@@ -72,14 +101,28 @@ namespace DorsaLia.Tests
         }
 
         /// <summary>
-        /// Runs the window as Program does, on a thread of its own with a message loop; Dispose
-        /// closes it.
+        /// The window run as Program runs it: the dashboard is created and run with Application.Run
+        /// on the window thread, with the synchronization context the message loop installs; Nav calls
+        /// reach it through Invoke. Dispose closes it.
         /// </summary>
-        public void Show()
+        public static PageCalls Window()
         {
-            Thread window = new Thread(() => Application.Run(Dashboard));
-            window.SetApartmentState(ApartmentState.STA);
-            window.Start();
+            PageCalls page = new PageCalls(null, null);
+            ManualResetEvent shown = new ManualResetEvent(false);
+            m_window_jobs.Add(() =>
+            {
+                WindowsFormsSynchronizationContext.AutoInstall = true;
+                page.Dashboard = new Dashboard(new[] { "DEBUG" });
+                page.Dashboard.Shown += (sender, e) => shown.Set();
+                Application.Run(page.Dashboard);
+            });
+            shown.WaitOne();
+            return page;
+        }
+
+        public void Nav(Action<Dashboard> call)
+        {
+            Dashboard.Invoke(new Action(() => call(Dashboard)));
         }
 
         public override void Write(string message) { WriteLine(message); }

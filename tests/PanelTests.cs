@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Ionic.Zip;
 using Xunit;
 
@@ -173,6 +174,27 @@ namespace DorsaLia.Tests
 
                 page.Dashboard.NavDisableEdriveUsbDrive(7);
                 page.WaitFor("showLightBox(", page.Dashboard.getText("disable_edrive_failed"));
+            }
+        }
+
+        /// <summary>
+        /// The copy's threads outlive the window: what they send once it is closed goes nowhere,
+        /// and an unhandled exception there would end the test run.
+        /// </summary>
+        [Fact]
+        public void ClosingTheWindowDuringADisableEdriveCopyEndsQuietly()
+        {
+            string readme = Path.Combine(PageCalls.Record, "E:", "DorsaLia", "README.txt");
+            File.Delete(readme);
+            using (PageCalls page = PageCalls.Window())
+            {
+                page.Nav(dashboard => dashboard.NavdisableEdrive());
+                page.Nav(dashboard => dashboard.NavDisableEdriveUsbDrive(1));
+                page.Nav(dashboard => dashboard.Close());
+                page.WaitFor("showLightBox(", page.Dashboard.getText("disable_edrive_succeeded"));
+                page.WaitFor("updateProgressBarJS(ProgressSoFar, 100");
+                Thread.Sleep(1000);
+                Assert.True(File.Exists(readme));
             }
         }
 

@@ -17,14 +17,17 @@ namespace DorsaLia.Tests
         [Fact]
         public void TheStartDrawsTheHomePageAndRunsTheBackgroundChecks()
         {
-            using (PageCalls page = new PageCalls())
+            using (PageCalls page = PageCalls.Window())
             {
-                page.Show();
                 page.WaitFor("PutInnerJS(DeviceList", "NORVENOR SSD 870 PRO 1TB");
                 page.WaitFor("toggleLayerJS(UpdateNotification, True");
                 page.WaitFor("PutInnerJS(learnFeatures", "features-carousel");
                 page.WaitFor("featuresLoadCarouselJS(");
+                page.WaitFor("readXML: isv");
+                page.Nav(dashboard => dashboard.NavTools());
+                page.WaitFor("PutInnerJS(ToolsPartners", "PartnersButton5");
                 page.WaitFor(25, "featuresScrollCarouselJS(");
+                Assert.DoesNotContain(page.Lines, l => l.Contains("timed out"));
             }
         }
 
