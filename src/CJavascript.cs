@@ -41,7 +41,7 @@ namespace DorsaLia
                     // The window is closed, and its page with it: nothing to send.
                 }
             }
-            else if (!m_dashboard.IsDisposed)
+            else
             {
                 call();
             }
