@@ -11,10 +11,10 @@ namespace DorsaLia
     {
         Dashboard m_dashboard = null;
         const string m_resource_html = "partners.html";
-        const string m_map_html = "<img src='transparent.png' width='150' height='60' usemap='#PartnersButton<MAP_NUMBER/>' border='0'><map name='PartnersButton<MAP_NUMBER/>'><area shape='rect' coords='0,0,165,80' <ON_CLICK/></map>";
+        const string m_map_html = "<img src='transparent.png' width='150' height='60' usemap='#PartnersButton<MAP_NUMBER/>' border='0'><map name='PartnersButton<MAP_NUMBER/>'><area shape='rect' coords='0,0,165,80' <ON_CLICK/>></map>";
         const string m_feature_html = "<div class='<CLASS_TEXT/>'><TEXT/></div><div class='<CLASS_ICON/>'><ICON/></div><div id='<ID_BUTTON/>' class='<CLASS_BUTTON/>'><MAP/></div><div class='<CLASS_BACK/>'></div>";
         const string m_carousel_html = "<div class='partners-carousel-wrapper'><div class='partners-carousel'><ul><CAROUSEL_PARTNERS/></ul></div><a href='#' class='partners-carousel-control-prev' title='<TEXT_PREV/>'></a><a href='#' class='partners-carousel-control-next' title='<TEXT_NEXT/>'></a></div>";
-        const string m_carousel_item = "<li id=\"<ID/>\" onClick=\"<URL/>\"><div class='partners-back'><TEXT/><img width='140' height='40' src=\"<ICON/>\"></div</li>";
+        const string m_carousel_item = "<li id=\"<ID/>\" onClick=\"<URL/>\"><div class='partners-back'><TEXT/><img width='140' height='40' src=\"<ICON/>\"></div></li>";
         string m_project_url = null;
         string m_partners_url = null;
 
@@ -34,6 +34,7 @@ namespace DorsaLia
         isv m_isv = null;
         int m_total_isv = 0;
         int m_active_isv = 0;
+        int m_pending_downloads = 0;
         WebClient webClient;
         Thread m_thread;
 
@@ -62,6 +63,7 @@ namespace DorsaLia
                 {
                     showThread();
                 }));
+                m_show_thread = true;
                 m_thread.Start();
             }
         }
@@ -236,7 +238,7 @@ namespace DorsaLia
             string free4, free5;
 
             bool show = false;
-            if (m_isv.isv_position_1 != null && string.Compare(m_isv.isv_position_1.active, "yes") == 0)
+            if (m_isv.isv_position_1 != null && string.Compare(m_isv.isv_position_1.active, "yes", true) == 0)
             {
                 if (string.Compare(m_isv.isv_position_1.type, "sed") == 0)
                 {
@@ -272,7 +274,7 @@ namespace DorsaLia
 
             free = m_feature_html;
             show = false;
-            if (m_isv.isv_position_2 != null && string.Compare(m_isv.isv_position_2.active, "yes") == 0)
+            if (m_isv.isv_position_2 != null && string.Compare(m_isv.isv_position_2.active, "yes", true) == 0)
             {
                 if (string.Compare(m_isv.isv_position_2.type, "sed") == 0)
                 {
@@ -308,7 +310,7 @@ namespace DorsaLia
 
             free = m_feature_html;
             show = false;
-            if (m_isv != null && m_isv.isv_position_3 != null && string.Compare(m_isv.isv_position_3.active, "yes") == 0)
+            if (m_isv != null && m_isv.isv_position_3 != null && string.Compare(m_isv.isv_position_3.active, "yes", true) == 0)
             {
                 if (string.Compare(m_isv.isv_position_3.type, "sed") == 0)
                 {
@@ -344,7 +346,7 @@ namespace DorsaLia
 
             free = m_feature_html;
             show = false;
-            if (m_isv.isv_position_4 != null && string.Compare(m_isv.isv_position_4.active, "yes") == 0)
+            if (m_isv.isv_position_4 != null && string.Compare(m_isv.isv_position_4.active, "yes", true) == 0)
             {
                 if (string.Compare(m_isv.isv_position_4.type, "sed") == 0)
                 {
@@ -439,6 +441,11 @@ namespace DorsaLia
                         m_dashboard.getDebugPrintInstance().print("downloadFile: Exception: " + f_ex.Message);
                     }
                 }
+                else
+                {
+                    Interlocked.Increment(ref m_pending_downloads);
+                    webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(downloadInfoCompleted);
+                }
 
                 try
                 {
@@ -449,7 +456,7 @@ namespace DorsaLia
                     m_dashboard.getDebugPrintInstance().print("downloadFile: Exception: " + f_ex.Message);
                 }
             }
-            else
+            else if (IsIsvXml)
             {
                 m_checking_partners = false;
             }
@@ -457,11 +464,13 @@ namespace DorsaLia
 
         void downloadIsvCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            ((WebClient)sender).Dispose();
             m_active_isv = 0;
             m_isv = readXML(m_output_isv);
 
             if (m_isv != null)
             {
+                Interlocked.Increment(ref m_pending_downloads);
                 downloadInfo();
                 for (int i = 0; i < m_total_isv; i++)
                 {
@@ -470,8 +479,24 @@ namespace DorsaLia
                       m_active_isv++;
                     }
                 }
+                downloadInfoCompleted(null, null);
             }
             else
+            {
+                m_checking_partners = false;
+            }
+        }
+
+        /// <summary>
+        /// The check ends when the partner count and every title and tooltip download are done.
+        /// </summary>
+        void downloadInfoCompleted(object sender, AsyncCompletedEventArgs e)
+        {
+            if (sender != null)
+            {
+                ((WebClient)sender).Dispose();
+            }
+            if (Interlocked.Decrement(ref m_pending_downloads) == 0)
             {
                 m_checking_partners = false;
             }
@@ -831,12 +856,11 @@ namespace DorsaLia
                     else if (active == 2)
                     {
                         m_total_isv = i-1;
-                        m_checking_partners = false;
                         return;
                     }
                 }
 
-                m_checking_partners = false;
+                m_total_isv = 10;
             }
         }
 
@@ -850,11 +874,12 @@ namespace DorsaLia
 
             try
             {
-                TextReader tr_reader = new StreamReader(strFullPath);
-                XmlSerializer serializer = new XmlSerializer(typeof(isv));
-                isv xmlFile = (isv)serializer.Deserialize(tr_reader);
-                tr_reader.Close();
-                return xmlFile;
+                using (TextReader tr_reader = new StreamReader(strFullPath))
+                {
+                    XmlSerializer serializer = new XmlSerializer(typeof(isv));
+                    isv xmlFile = (isv)serializer.Deserialize(tr_reader);
+                    return xmlFile;
+                }
             }
             catch (System.Exception e)
             {

@@ -39,9 +39,10 @@ namespace DorsaLia
         private const string m_reg_server_url = "SERVERURL";
         private const string m_reg_culture = "Culture";
         /// <summary>
-        /// Connections a program may hold to one host at a time (2 by default).
+        /// Connections a program may hold to one host at a time (2 by default): enough for the title
+        /// and tooltip of all ten partners besides the start's own downloads.
         /// </summary>
-        private const int m_connections_per_host = 10;
+        private const int m_connections_per_host = 32;
 
         public string m_server_url = "http://dashboard-downloads.example/";
         public string m_server_folder = "dashboard/";

@@ -111,6 +111,29 @@ namespace DorsaLia.Tests
         }
 
         [Fact]
+        public void TenPartnersMakeACarouselOnceTheirTextsHaveArrived()
+        {
+            string list = string.Concat(Enumerable.Range(1, 10).Select(i => "<isv_position_" + i + "><active>yes</active><type>all</type><info>p" + i + "</info></isv_position_" + i + ">"));
+            using (TestServer server = new TestServer(request =>
+            {
+                if (request.Url.AbsolutePath.EndsWith("isv.xml"))
+                {
+                    return "<isv>" + list + "</isv>";
+                }
+                // The last tooltip is still downloading when the check has started every download.
+                System.Threading.Thread.Sleep(request.HttpMethod == "GET" && request.Url.AbsolutePath.EndsWith("p10/en-US/tooltip.txt") ? 2000 : 0);
+                return "Text " + request.Url.AbsolutePath;
+            }))
+            using (PageCalls page = new PageCalls(null, server.Url))
+            {
+                string carousel = partners(page);
+                Assert.Contains("Text /dashboard/partners/p1/en-US/title.txt", carousel);
+                Assert.Contains("Text /dashboard/partners/p10/en-US/title.txt", carousel);
+                Assert.Contains("Text /dashboard/partners/p10/en-US/tooltip.txt", page.WaitFor(1, "createTooltip(PartnersButton10,"));
+            }
+        }
+
+        [Fact]
         public void OnlineSupportListsTheChatsAndOpensTheChosenOneAndTheManual()
         {
             using (PageCalls page = new PageCalls())
