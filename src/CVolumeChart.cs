@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Windows.Forms;
 
 namespace DorsaLia
@@ -53,14 +54,15 @@ namespace DorsaLia
         #region private sub method
         /// <summary>
         /// Uses the volume name plus the drive letter in black when a letter exists, the name alone
-        /// when there is none, and an empty string when both are empty.
+        /// when there is none, and an empty string when both are empty. The name is HTML-encoded,
+        /// so the page shows a label as the text it is.
         /// </summary>
         private string getLegend(int index, NativeMethods.DiskInfo cur_di)
         {
             if (cur_di.VolumeInfos[index].driveName != string.Empty)
-                return cur_di.VolumeInfos[index].VolumeName + " <span style='color:#000;'>(" + cur_di.VolumeInfos[index].driveName + ")</span>";
+                return WebUtility.HtmlEncode(cur_di.VolumeInfos[index].VolumeName) + " <span style='color:#000;'>(" + cur_di.VolumeInfos[index].driveName + ")</span>";
             else if (cur_di.VolumeInfos[index].VolumeName != string.Empty)
-                return cur_di.VolumeInfos[index].VolumeName;
+                return WebUtility.HtmlEncode(cur_di.VolumeInfos[index].VolumeName);
 
             return "";
         }
@@ -231,10 +233,11 @@ namespace DorsaLia
                         if (largestVolume == cur_di.VolumeInfos[i].TotalNumberOfBytes)
                         {
                             // The largest volume fills the whole bar, so the used part is its
-                            // plain used percent. bPercentType2 stays 0 here even when it is
-                            // nearly full.
+                            // plain used percent. Under 5% free flags it as below.
                             unusedPercent[i] = 100;
                             usedPercent[i] = 100 * (((double)cur_di.VolumeInfos[i].TotalNumberOfBytes - (double)cur_di.VolumeInfos[i].TotalNumberOfFreeBytes) / cur_di.VolumeInfos[i].TotalNumberOfBytes);
+                            if (100 - usedPercent[i] < 5)
+                                bPercentType2[i] = 1;
                         }
                         else
                         {

@@ -86,6 +86,20 @@ namespace DorsaLia.Tests
         }
 
         [Fact]
+        public void VolumeLabelsAreShownAsTheTextTheyAre()
+        {
+            string drives = PageCalls.DrivesFile("drive", "model LABELS", "serial L1", "lba 1000000",
+                "volume C: | <b>x</b> | NTFS | simple | 1000000 | 500000",
+                "volume - | <i>y</i> | NTFS | simple | 1000000 | 500000");
+            using (PageCalls page = new PageCalls(drives))
+            {
+                page.Dashboard.NavHome();
+                page.WaitFor("PutInnerJS(Volume3Legend, &lt;b&gt;x&lt;/b&gt; <span style='color:#000;'>(C:)</span>)");
+                page.WaitFor("PutInnerJS(Volume4Legend, &lt;i&gt;y&lt;/i&gt;)");
+            }
+        }
+
+        [Fact]
         public void VolumePagingStopsAtTheFirstAndTheLastPage()
         {
             using (PageCalls page = new PageCalls())
