@@ -506,6 +506,13 @@ namespace DorsaLia
             public int WriteRetentionPriority;
             public short DisablePrefetchTransferLength;
             public byte PrefetchScalar;
+            /// <summary>
+            /// The native union that follows: ScalarPrefetch's Minimum, Maximum and MaximumBlocks,
+            /// whose first two words BlockPrefetch shares.
+            /// </summary>
+            public short PrefetchMinimum;
+            public short PrefetchMaximum;
+            public short PrefetchMaximumBlocks;
         }
 
         /// <summary>
@@ -592,8 +599,8 @@ namespace DorsaLia
                             {
                                 if (sptrGetCacheOutBuffer != IntPtr.Zero)
                                 {
-                                    // Freed only on success. On failure the finally block frees
-                                    // the get buffer on exit, but only the last one allocated.
+                                    // Freed here on success; the failure branches below free
+                                    // them too, before the next disk.
                                     Marshal.FreeHGlobal(sptrGetCacheOutBuffer);
                                     sptrGetCacheOutBuffer = IntPtr.Zero;
                                 }   
@@ -608,12 +615,18 @@ namespace DorsaLia
                             {
                                 int err = Marshal.GetLastWin32Error();
                                 m_dashboard.getDebugPrintInstance().print("setWriteCacheBufferFlushing DeviceIOControl exception: " + err);
+                                Marshal.FreeHGlobal(sptrGetCacheOutBuffer);
+                                sptrGetCacheOutBuffer = IntPtr.Zero;
+                                Marshal.FreeHGlobal(sptrSetCacheInBuffer);
+                                sptrSetCacheInBuffer = IntPtr.Zero;
                             }
                         }
                         else
                         {
                             int err = Marshal.GetLastWin32Error();
                             m_dashboard.getDebugPrintInstance().print("setWriteCacheBufferFlushing exception: " + err);
+                            Marshal.FreeHGlobal(sptrGetCacheOutBuffer);
+                            sptrGetCacheOutBuffer = IntPtr.Zero;
                         }
                     }
 
@@ -644,11 +657,13 @@ namespace DorsaLia
 
         /// <summary>Disables/Enables write caching on volumes/disks which are not removable.</summary>
         /// <param name="bValue">value = false/true</param>
+        /// <returns>false when no disk took the setting</returns>
         private bool setWriteCaching(bool bValue)
         {
             IntPtr sptrGetCacheOutBuffer = IntPtr.Zero;
             IntPtr sptrSetCacheInBuffer = IntPtr.Zero;
             bool bSuccess;
+            bool bCacheSet = false;
             IntPtr devHandle = IntPtr.Zero;
             
             try
@@ -724,6 +739,7 @@ namespace DorsaLia
 
                             if (bSuccess == true)
                             {
+                                bCacheSet = true;
                                 if (sptrGetCacheOutBuffer != IntPtr.Zero)
                             {
                                 Marshal.FreeHGlobal(sptrGetCacheOutBuffer);
@@ -741,12 +757,18 @@ namespace DorsaLia
                             {
                                 int err = Marshal.GetLastWin32Error();
                                 m_dashboard.getDebugPrintInstance().print("setWriteCaching exception: DeviceIOControl failed " + err);
+                                Marshal.FreeHGlobal(sptrGetCacheOutBuffer);
+                                sptrGetCacheOutBuffer = IntPtr.Zero;
+                                Marshal.FreeHGlobal(sptrSetCacheInBuffer);
+                                sptrSetCacheInBuffer = IntPtr.Zero;
                             }
                         }
                         else
                         {
                             int err = Marshal.GetLastWin32Error();
                             m_dashboard.getDebugPrintInstance().print("setWriteCaching exception: DeviceIOControl failed " + err);
+                            Marshal.FreeHGlobal(sptrGetCacheOutBuffer);
+                            sptrGetCacheOutBuffer = IntPtr.Zero;
                         }
                     }
 
@@ -766,7 +788,7 @@ namespace DorsaLia
                 }
             }
 
-            return true;
+            return bCacheSet;
         }
         #endregion
 
