@@ -32,8 +32,7 @@ namespace DorsaLia
 
 		/// <summary>
 		/// The first call always renders with the option table collapsed, whatever is passed,
-		/// because m_showOption is forced to false; later calls follow showOption. Note that the
-		/// branch below still tests the parameter, not m_showOption.
+		/// because m_showOption is forced to false; later calls follow showOption.
 		/// </summary>
 		public void showMain(bool showOption)
 		{
@@ -54,7 +53,7 @@ namespace DorsaLia
 			{
 				NativeMethods.IdentifyDataInfoStruct id_info = m_dashboard.m_device_list[m_dashboard.m_selected_device].dl.idInfo;
 				strFile = getDriveSummary(strFile, id_info);
-				if (showOption)
+				if (m_showOption)
 				{
 					strFile = strFile.Replace("<OPTIONS/>", m_dashboard.getText("drive_hide_options"));
 					strFile = strFile.Replace("<ICON/>", "triangle_up_blue.png");
@@ -343,19 +342,19 @@ namespace DorsaLia
 				ataVersion = 0;
 				if ((wordValue & (1 << ATA1_BIT)) != 0)
 				{
-					ataVersion++;
+					ataVersion = 1;
 				}
 				if ((wordValue & (1 << ATA2_BIT)) != 0)
 				{
-					ataVersion++;
+					ataVersion = 2;
 				}
 				if ((wordValue & (1 << ATA3_BIT)) != 0)
 				{
-					ataVersion++;
+					ataVersion = 3;
 				}
 				if ((wordValue & (1 << ATA4_BIT)) != 0)
 				{
-					ataVersion++;
+					ataVersion = 4;
 				}
 				strVersion = String.Format("ATA-{0}", ataVersion);
 			}
@@ -472,9 +471,9 @@ namespace DorsaLia
 				strValue = String.Format("{0} (0x{1:x})", wordValue, wordValue);
 				addSummaryRow(56, -1, WORD56, strValue);
 
-				dwordValue = BitConverter.ToUInt32(buffer, CURRENT_CAPACITY_CHS);
+				dwordValue = BitConverter.ToUInt32(buffer, CURRENT_CAPACITY);
 				strValue = String.Format("{0} (0x{1:x})", dwordValue, dwordValue);
-				addSummaryRow(7, WORD7, strValue);
+				addSummaryRow(57, 58, WORD57_58, strValue);
 			}
 
 			if ((BitConverter.ToUInt16(buffer, FIELDS_VALID) & (1 << ULTRA_DMA_TIMING_BIT)) != 0)
@@ -584,8 +583,8 @@ namespace DorsaLia
 				}
 				else
 				{
-					// If neither selected value matches, strValue keeps the supported-mode list
-					// built above and that is what the active-mode row shows.
+					// If neither selected value matches, no multiword DMA mode is active.
+					strValue = VALUE_NONE;
 					wordValue = (ushort)((BitConverter.ToUInt16(buffer, CF_ADVANCED_IDE) & ADV_CURRENT_DMA_MODE_MASK) >> 9);
 					if (wordValue == DMA_MODE_3_SELECTED_VALUE)
 					{
@@ -1112,55 +1111,55 @@ namespace DorsaLia
 						if (ncqSupported)
 						{
 							bitValue = (ushort)((sataSupported >> NON_0_BUFFER_OFFSETS_SUPPORTED_BIT) & 1);
-							addSummaryRow(78, -1, 1, -1, WORD78_1, sv_enabled[bitValue]);
+							addSummaryRow(78, -1, 1, -1, WORD78_1, sv_supported[bitValue]);
 
 							bitValue = (ushort)((sataSupported >> DMA_SETUP_AUTO_SUPPORTED_BIT) & 1);
-							addSummaryRow(78, -1, 2, -1, WORD78_2, sv_enabled[bitValue]);
+							addSummaryRow(78, -1, 2, -1, WORD78_2, sv_supported[bitValue]);
 
 							bitValue = (ushort)((sataSupported >> IN_ORDER_DATA_SUPPORTED_BIT) & 1);
-							addSummaryRow(78, -1, 4, -1, WORD78_4, sv_enabled[bitValue]);
+							addSummaryRow(78, -1, 4, -1, WORD78_4, sv_supported[bitValue]);
 						}
 
 						bitValue = (ushort)((sataSupported >> DIPM_SUPPORTED_BIT) & 1);
-						addSummaryRow(78, -1, 3, -1, WORD78_3, sv_enabled[bitValue]);
+						addSummaryRow(78, -1, 3, -1, WORD78_3, sv_supported[bitValue]);
 
 						bitValue = (ushort)((sataSupported >> SSP_SUPPORTED_BIT) & 1);
-						addSummaryRow(78, -1, 6, -1, WORD78_6, sv_enabled[bitValue]);
+						addSummaryRow(78, -1, 6, -1, WORD78_6, sv_supported[bitValue]);
 
 						bitValue = (ushort)((sataSupported >> PHYSLP_SUPPORTED_BIT) & 1);
-						addSummaryRow(78, -1, 8, -1, WORD78_8, sv_enabled[bitValue]);
+						addSummaryRow(78, -1, 8, -1, WORD78_8, sv_supported[bitValue]);
 
 						addSummaryGroup(GROUP_SATA_FEATURESENABLED);
 						ushort sataEnabled = BitConverter.ToUInt16(buffer, SATA_FEATURES_ENABLED);
 						if (ncqSupported)
 						{
 							bitValue = (ushort)((sataEnabled >> NON_0_BUFFER_OFFSETS_ENABLED_BIT) & 1);
-							addSummaryRow(79, -1, 1, -1, WORD78_1, sv_supported[bitValue]);
+							addSummaryRow(79, -1, 1, -1, WORD78_1, sv_enabled[bitValue]);
 
 							bitValue = (ushort)((sataEnabled >> DMA_SETUP_AUTO_ENABLED_BIT) & 1);
-							addSummaryRow(79, -1, 2, -1, WORD78_2, sv_supported[bitValue]);
+							addSummaryRow(79, -1, 2, -1, WORD78_2, sv_enabled[bitValue]);
 
 							bitValue = (ushort)((sataEnabled >> IN_ORDER_DATA_ENABLED_BIT) & 1);
-							addSummaryRow(79, -1, 4, -1, WORD78_4, sv_supported[bitValue]);
+							addSummaryRow(79, -1, 4, -1, WORD78_4, sv_enabled[bitValue]);
 						}
 
 						bitValue = (ushort)((sataEnabled >> DIPM_ENABLED_BIT) & 1);
-						addSummaryRow(79, -1, 3, -1, WORD78_3, sv_supported[bitValue]);
+						addSummaryRow(79, -1, 3, -1, WORD78_3, sv_enabled[bitValue]);
 
 						bitValue = (ushort)((sataEnabled >> SSP_ENABLED_BIT) & 1);
-						addSummaryRow(79, -1, 6, -1, WORD78_6, sv_supported[bitValue]);
+						addSummaryRow(79, -1, 6, -1, WORD78_6, sv_enabled[bitValue]);
 
 						bitValue = (ushort)((sataEnabled >> DEVICE_AUTO_PARTIAL_SLUMBER_ENABLED_BIT) & 1);
-						addSummaryRow(79, -1, 7, -1, WORD79_7, sv_supported[bitValue]);
+						addSummaryRow(79, -1, 7, -1, WORD79_7, sv_enabled[bitValue]);
 
 						bitValue = (ushort)((sataEnabled >> PHYSLP_ENABLED_BIT) & 1);
-						addSummaryRow(79, -1, 8, -1, WORD78_8, sv_supported[bitValue]);
+						addSummaryRow(79, -1, 8, -1, WORD78_8, sv_enabled[bitValue]);
 					}
 				}
 
-				// The high byte of word 91 is displayed as the level.
-				strValue = Convert.ToString(BitConverter.ToUInt16(buffer, CURRENT_APM_LEVEL_VALUE) >> 8);
-				addSummaryRow(91, -1, 15, 8, WORD91_15_8, strValue);
+				// The low byte of word 91 is the level; the high byte is reserved.
+				strValue = Convert.ToString(buffer[CURRENT_APM_LEVEL_VALUE]);
+				addSummaryRow(91, -1, 7, 0, WORD91_7_0, strValue);
 
 				strValue = String.Format("{0:X}h", BitConverter.ToUInt16(buffer, MASTER_PASSWORD_REVISION_CODE));
 				addSummaryRow(92, WORD92, strValue);
@@ -1419,7 +1418,7 @@ namespace DorsaLia
 		public const String WORD2 = "Specific Configuration-Set Features";
 		public const String WORD3 = "# of Heads";
 		public const String WORD6 = "# of Sectors";
-		public const String WORD7 = "Current Capacity in Sectors";
+		public const String WORD57_58 = "Current Capacity in Sectors";
 		public const String WORD22 = "# of ECC Bytes";
 		public const String WORD47 = "Read/Write Multiple Commands";
 		public const String WORD47_3_0 = "Maximum Sectors per Block";
@@ -1545,7 +1544,7 @@ namespace DorsaLia
 		public const String WORD88 = "Ultra-DMA Mode Supported";
 		public const String WORD89 = "Security Erase Time";
 		public const String WORD90 = "Enhanced Mode Security Erase Time";
-		public const String WORD91_15_8 = "Advanced Power Management Level";
+		public const String WORD91_7_0 = "Advanced Power Management Level";
 		public const String WORD92 = "Master Password Revision Code";
 
 		public const String WORD100_103 = "# of 48-bit User Addressable Sectors";
@@ -2023,8 +2022,9 @@ namespace DorsaLia
 			try
             {
 				String query = m_query + index.ToString();
-				System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher(query);
-				foreach (System.Management.ManagementObject queryObj in searcher.Get())
+				using (System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher(query))
+				using (System.Management.ManagementObjectCollection partitions = searcher.Get())
+				foreach (System.Management.ManagementObject queryObj in partitions)
 				{				
 					numofpartitions++;
 					offset = (UInt64) queryObj["StartingOffset"];

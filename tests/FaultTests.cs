@@ -27,6 +27,7 @@ namespace DorsaLia.Tests
         {
             using (PageCalls page = new PageCalls(PageCalls.DrivesFile("drive", "model HIGH", "serial H1", "lba 1000000", "identify 53=0x0006 88=0x8000")))
             {
+                page.Dashboard.NavdriveDetails();
                 page.Dashboard.NavDriveDetailsShowOption();
                 page.WaitFor("PutInnerJS(ToolsSubPanel", "Ultra-DMA Mode Supported");
             }
