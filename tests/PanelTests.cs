@@ -15,7 +15,7 @@ namespace DorsaLia.Tests
     {
         [Theory]
         [InlineData("NavcryptoErase", "ToolsSubPanel")]
-        [InlineData("NavDriveDetailsShowOption", "ToolsSubPanel")]
+        [InlineData("NavDriveDetailsShowOption", "ToolsSubPanel", "NavdriveDetails")]
         [InlineData("NavonlineSupport", "HelpSubPanel")]
         [InlineData("NavgenerateReport", "HelpSubPanel")]
         [InlineData("NavaboutDashboard", "HelpSubPanel")]
@@ -25,10 +25,16 @@ namespace DorsaLia.Tests
         [InlineData("Navoptions", "SettingsSubPanel")]
         [InlineData("NavemailAlerts", "SettingsSubPanel")]
         [InlineData("CallEmailEULA", "SettingsSubPanel")]
-        public void APanelSendsItsTemplateWithEveryTagFilled(string nav, string panel)
+        public void APanelSendsItsTemplateWithEveryTagFilled(string nav, string panel, string opened = null)
         {
             using (PageCalls page = new PageCalls())
             {
+                if (opened != null)
+                {
+                    // The page makes the call nav only on the panel that opened draws.
+                    typeof(Dashboard).GetMethod(opened).Invoke(page.Dashboard, null);
+                    page.Clear();
+                }
                 typeof(Dashboard).GetMethod(nav).Invoke(page.Dashboard, null);
                 string html = page.WaitFor("PutInnerJS(" + panel + ", <");
                 Assert.Empty(Regex.Matches(html, "<(?!br/>)[A-Za-z_][A-Za-z0-9_]*/>").Cast<Match>().Select(m => m.Value));
