@@ -195,11 +195,12 @@ namespace DorsaLia
         public lista readXML(string strFullPath)
         {
             lista list;
+            TextReader txtReader = null;
             m_dashboard.getDebugPrintInstance().print("readXML: lista: " + strFullPath);
 
             try
             {
-                TextReader txtReader = new StreamReader(strFullPath);
+                txtReader = new StreamReader(strFullPath);
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(lista));
                 list = (lista)xmlSerializer.Deserialize(txtReader);
                 listaApplication_Installer sa_installer = list.Application_Installer;
@@ -209,6 +210,7 @@ namespace DorsaLia
             }
             catch (Exception ex)
             {
+                if (txtReader != null) { txtReader.Close(); }
                 m_dashboard.getDebugPrintInstance().print("readXML: Exception: " + ex.Message);
 
                 return null;
@@ -338,6 +340,7 @@ namespace DorsaLia
                 catch (WebException ex)
                 {
                     m_dashboard.getDebugPrintInstance().print("downloadFile: Exception: " + ex.Message);
+                    m_checking_for_updates = false;
                     if (m_is_from_user)
                     {
                         m_dashboard.getErrorsInstance().show(103);	//Download aborted
@@ -383,18 +386,19 @@ namespace DorsaLia
         ============================================================================*/
         private void downloadListaCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            lista list = readXML(m_lista);
+            lista list = (e.Error == null) ? readXML(m_lista) : null;
             listaApplication_Installer sa_installer = new listaApplication_Installer();
             if (list != null)
             {
                 sa_installer = list.Application_Installer;
-                string newVersion  = sa_installer.version.Replace(".", "");                   
-                string currVersion = m_current_version.Replace(".", "");
+                string newVersion  = sa_installer.version;
+                string currVersion = m_current_version;
                 
                 m_new_application_url = m_project_url + sa_installer.url;
 
-                int newVersionDec = Convert.ToInt32(newVersion);
-                int currVersionDec = Convert.ToInt32(currVersion);
+                Version newVersionDec;
+                Version.TryParse(newVersion, out newVersionDec);	//null when not a version, which is never newer
+                Version currVersionDec = new Version(currVersion);
                 m_dashboard.getDebugPrintInstance().print("CompletedLista: New application: " + m_new_application_url);
                 m_dashboard.getDebugPrintInstance().print("CompletedLista: Current version: " + currVersion);
                 m_dashboard.getDebugPrintInstance().print("CompletedLista: Lista version: " + newVersion);
@@ -414,6 +418,10 @@ namespace DorsaLia
                     showMain();
                     showLightBox(mUpdateStatus.checking_result);			//Alert user if there is an update
                 }
+            }
+            else if (m_is_from_user)
+            {
+                m_dashboard.getErrorsInstance().show(103);	//Download aborted
             }
 			m_checking_for_updates = false;           
         }
@@ -444,6 +452,11 @@ namespace DorsaLia
                     }
                 }
             }
+            else if (e.Error != null)
+            {
+                m_dashboard.getDebugPrintInstance().print("CompletedUpdates: " + e.Error.Message);
+                showLightBox(mUpdateStatus.download_failed);
+            }
             else
             {
                 showLightBox(mUpdateStatus.download_completed);
@@ -466,6 +479,7 @@ namespace DorsaLia
                 catch (Exception)
                 {
                     showLightBox(mUpdateStatus.launch_failed);
+                    return;
                 }
                 
                 m_dashboard.ApplicationExitWithDelay(2000);		//delay exit to give time for process to launch

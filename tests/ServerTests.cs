@@ -62,6 +62,44 @@ namespace DorsaLia.Tests
             }
         }
 
+        [Fact]
+        public void ANewerVersionOfTwoPartsIsFound()
+        {
+            using (TestServer server = new TestServer(request => "<lista><Application_Installer><version>2.0</version><url>setup/x.exe</url></Application_Installer></lista>"))
+            using (PageCalls page = new PageCalls(null, server.Url))
+            {
+                page.Dashboard.NavApplicationUpdateCheck();
+                page.WaitFor(30, "showLightBox(", page.Dashboard.getText("application_update_new_version"));
+            }
+        }
+
+        [Fact]
+        public void AFailedInstallerDownloadIsShownAsFailed()
+        {
+            using (TestServer server = new TestServer(request => request.Url.AbsolutePath.EndsWith(".exe") ? null
+                : "<lista><Application_Installer><version>1.1.0.0</version><url>setup/x.exe</url></Application_Installer></lista>"))
+            using (PageCalls page = new PageCalls(null, server.Url))
+            {
+                Dashboard dashboard = page.Dashboard;
+                dashboard.NavApplicationUpdateCheck();
+                page.WaitFor(30, "showLightBox(", dashboard.getText("application_update_new_version"));
+                dashboard.NavUpdateApplication();
+                page.WaitFor("showLightBox(" + dashboard.getText("text_failed"), dashboard.getText("text_update_download_failed"));
+                Assert.DoesNotContain(page.Lines, l => l.Contains("external.NavInstallUpdate()"));
+            }
+        }
+
+        [Fact]
+        public void AFailedListDownloadShowsItsErrorBox()
+        {
+            using (TestServer server = new TestServer(request => null))
+            using (PageCalls page = new PageCalls(null, server.Url))
+            {
+                page.Dashboard.NavApplicationUpdateCheck();
+                page.WaitFor("showLightBox(" + page.Dashboard.getText("text_failed"), page.Dashboard.getText("error_download"));
+            }
+        }
+
         /// <summary>
         /// A language choice fetches the partners again, as the start does.
         /// </summary>
