@@ -94,8 +94,15 @@ namespace DorsaLia
         private WebClient webClient;
         public enum mDownloadString { subject, disclaimer, confirmation };
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void downloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                m_dashboard.getDebugPrintInstance().print("downloadStringCompleted: Exception: " + e.Error.Message);
+                m_dashboard.getEmailAlertsInstance().showLightBox(CEmailAlerts.mStatus.email_failed);
+                return;
+            }
             if (mDownloadString.confirmation == (mDownloadString)e.UserState)
             {
                 m_body = e.Result;
@@ -149,8 +156,8 @@ namespace DorsaLia
                     using (var streamWriter = new StreamWriter(request.GetRequestStream()))
                     {
                         json_notation = json_notation.Replace("<address/>", m_email_reg);
-                        json_notation = json_notation.Replace("<subject/>", m_subject);
-                        json_notation = json_notation.Replace("<body/>", m_body);
+                        json_notation = json_notation.Replace("<subject/>", jsonText(m_subject));
+                        json_notation = json_notation.Replace("<body/>", jsonText(m_body));
                         json_notation = json_notation.Replace("<token/>", generateToken());
 
                         streamWriter.Write(json_notation);
@@ -175,6 +182,18 @@ namespace DorsaLia
             }
 
             m_dashboard.getEmailAlertsInstance().showLightBox(CEmailAlerts.mStatus.email_failed);
+        }
+
+        /// <summary>
+        /// The text as it stands between the quotes of a JSON string, so quotes, backslashes and line
+        /// breaks in the downloaded HTML keep the message valid.
+        /// </summary>
+        private static string jsonText(string text)
+        {
+            MemoryStream mem = new MemoryStream();
+            new DataContractJsonSerializer(typeof(string)).WriteObject(mem, text);
+            string json = System.Text.Encoding.UTF8.GetString(mem.ToArray());
+            return json.Substring(1, json.Length - 2);
         }
 
         private void sendConfirmationThread()

@@ -443,7 +443,7 @@ namespace DorsaLia
         }
 
         /// <summary>
-        /// Normalises an address whose part before the @ is made of digits. It drops a leading
+        /// Normalises an address whose part before the @ holds no letters. It drops a leading
         /// plus, then a listed country prefix, then any non-digit before the @. Example:
         /// "+15551234567@host" becomes "5551234567@host". Requires m_current_email to be non-empty.
         /// </summary>
@@ -459,12 +459,11 @@ namespace DorsaLia
             }
 
             //checks is the email prefix is the phone number itself
-            index = m_current_email.IndexOf("@") - 1;
-            // index stops one short of the @ because the loop also reads i + 1. same stays true
-            // unless two neighbouring characters are both non-digits.
+            index = m_current_email.IndexOf("@");
+            // same stays true unless a letter comes before the @.
             for (int i = 0; i < index; i++)
             {
-                if (!Char.IsNumber(m_current_email[i]) && !Char.IsNumber(m_current_email[i + 1]))
+                if (Char.IsLetter(m_current_email[i]))
                 {
                     same = false;
                 }
@@ -538,6 +537,7 @@ namespace DorsaLia
                     t.Start();
                     m_dashboard.getRegHelperInstance().SetValueKey(m_current_email_string, m_current_email);
                     // Subscribing resets every option to on, overwriting earlier choices.
+                    m_ea_app_update_reg = m_ea_fw_update_reg = m_ea_drive_full_reg = m_ea_temperature_reg = m_ea_smart_reg = 1;
                     m_dashboard.getRegHelperInstance().SetIntValueKey(m_ea_app_update_string, 1);
                     m_dashboard.getRegHelperInstance().SetIntValueKey(m_ea_fw_update_string, 1);
                     m_dashboard.getRegHelperInstance().SetIntValueKey(m_ea_drive_full_string, 1);
@@ -737,6 +737,7 @@ namespace DorsaLia
         {
             String result = String.Empty;
             String strFile = (String)e.UserState;
+            TextReader fileRead = null;
 
             try
             {
@@ -747,7 +748,7 @@ namespace DorsaLia
                     result = m_output_folder + m_email_alerts_xml;
                     if (File.Exists(result))
                     {
-                        TextReader fileRead = new StreamReader(result);
+                        fileRead = new StreamReader(result);
                         XmlReaderSettings settings = new XmlReaderSettings();
                         // DTD processing is prohibited and no resolver is set, so the downloaded
                         // file cannot pull in external entities.
@@ -767,6 +768,7 @@ namespace DorsaLia
             }
             catch (Exception e2)
             {
+                if (fileRead != null) { fileRead.Close(); }
                 m_dashboard.getDebugPrintInstance().print("downloadCompleted: Exception: " + e2.Message);
             }
         }

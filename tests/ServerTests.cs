@@ -207,6 +207,8 @@ namespace DorsaLia.Tests
                 lead(address, true);
                 string mail = PageCalls.WaitForFile(Path.Combine(PageCalls.Record, "emails.jsonl"), address).Split('\n').Last(l => l.Contains(address));
                 Assert.Contains("DorsaLia e-mail alerts confirmation", mail);
+                Assert.Contains("</h2>\\n<p>", mail);
+                Assert.Contains("<p style=\\\"font-size:small\\\">", mail);
                 Assert.Contains(PageCalls.Server + "dashboard/email_alerts/en-US/unsubscribe.html", mail);
 
                 page.Dashboard.NavEmailAlertsOptions();
@@ -238,6 +240,30 @@ namespace DorsaLia.Tests
                 string mail = PageCalls.WaitForFile(Path.Combine(PageCalls.Record, "emails.jsonl"), number + "@sms.example").Split('\n').Last(l => l.Contains(number));
                 Assert.Contains("\"Subject\": \"Hello\"", mail);
                 Assert.Contains(PageCalls.Server + "us.htm", mail);
+            }
+        }
+
+        [Theory]
+        [InlineData("a@example.com")]
+        [InlineData("a1b2@example.com")]
+        public void AnOrdinaryAddressStaysAsTyped(string address)
+        {
+            using (PageCalls page = new PageCalls())
+            {
+                subscribe(page, address);
+                Assert.Equal(address, Registry.GetValue(m_key, "CurrentEmail", null));
+            }
+        }
+
+        [Fact]
+        public void AFailedConfirmationDownloadShowsTheFailure()
+        {
+            using (TestServer server = new TestServer(request => request.Url.AbsolutePath.EndsWith("subject.html") ? null
+                : "<email_alerts><url>http://" + request.Url.Authority + "/email/send</url></email_alerts>"))
+            using (PageCalls page = new PageCalls(null, server.Url))
+            {
+                subscribe(page, "dave@example.com");
+                page.WaitFor("showLightBox(" + page.Dashboard.getText("text_failed"), page.Dashboard.getText("email_alerts_failed"));
             }
         }
 

@@ -191,7 +191,7 @@ class Handler(BaseHTTPRequestHandler):
 
     def send_email(self, body):
         try:
-            msg = json.loads(body, strict=False)
+            msg = json.loads(body)
             record = {k: msg.get(k, "") for k in ("To", "Subject", "Body", "Token")}
         except (ValueError, AttributeError):
             return self.reply(400, "bad JSON\n")
