@@ -163,6 +163,7 @@ namespace DorsaLia
             string                  error_string    = "";
             string                  request         = "";
             Token                   token           = new Token();
+            HttpWebResponse         httpResponse    = null;
 
             // Cleared before the request so a failed fetch leaves no old token in use.
             m_token = "";
@@ -179,7 +180,7 @@ namespace DorsaLia
                 httpWebRequest.MaximumAutomaticRedirections     = 4; 
                 httpWebRequest.MaximumResponseHeadersLength     = 4; 
                 
-                var httpResponse                                = (HttpWebResponse) httpWebRequest.GetResponse(); 
+                httpResponse                                    = (HttpWebResponse) httpWebRequest.GetResponse(); 
                 Stream response                                 = httpResponse.GetResponseStream();    
 
                 var serializer                                  = new DataContractJsonSerializer( typeof ( Token ) );                
@@ -190,6 +191,9 @@ namespace DorsaLia
             catch ( Exception exc18 )
             {
                 error_string = exc18.ToString();
+                httpResponse?.Close();
+                (exc18 as WebException)?.Response?.Close();
+                m_is_processing = false;
                 return;
             }
 
@@ -200,8 +204,8 @@ namespace DorsaLia
                 // expires_in arrives as seconds in a string; five seconds are taken off and the
                 // rest is turned into milliseconds for the timer, e.g. "3600" gives (3600 - 5) *
                 // 1000 = 3595000 ms, so the token is treated as expired just before the service
-                // would reject it.
-                m_expires_in                                    = (System.Convert.ToDouble( token.expires_in ) - 5) * 1000;
+                // would reject it. Five seconds or less give 1 ms, the least the timer takes.
+                m_expires_in                                    = Math.Max((System.Convert.ToDouble( token.expires_in ) - 5) * 1000, 1);
                 m_is_token_expired                              = false;
 
                 m_token_timer.Interval = m_expires_in;
@@ -342,6 +346,7 @@ namespace DorsaLia
             string          request         = "";
 
             Response2       response        = new Response2();
+            HttpWebResponse httpResponse    = null;
 
             try
             {
@@ -355,7 +360,7 @@ namespace DorsaLia
                 httpWebRequest.MaximumAutomaticRedirections = 4;
                 httpWebRequest.MaximumResponseHeadersLength = 4;
 
-                var httpResponse    = (HttpWebResponse)httpWebRequest.GetResponse();
+                httpResponse        = (HttpWebResponse)httpWebRequest.GetResponse();
                 Stream stream       = httpResponse.GetResponseStream();
                                 
                 var serializer      = new DataContractJsonSerializer(typeof(Response2));
@@ -385,6 +390,8 @@ namespace DorsaLia
             catch (Exception exc18)
             {
                 error_string = exc18.ToString();
+                httpResponse?.Close();
+                (exc18 as WebException)?.Response?.Close();
                 return false;
             }
 

@@ -5,7 +5,7 @@ using Xunit;
 namespace DorsaLia.Tests
 {
     /// <summary>
-    /// The faults that comments told of, each failing before its mend.
+    /// The faults that comments told of, and others found since, each failing before its mend.
     /// </summary>
     public class FaultTests
     {
@@ -44,10 +44,12 @@ namespace DorsaLia.Tests
             }
         }
 
-        [Fact]
-        public void AFailedLeadUpdateEndsTheSubscriptionInProgress()
+        [Theory]
+        [InlineData("/rest/v1/leads.json")]
+        [InlineData("/identity/oauth/token")]
+        public void AFailedLeadUpdateOrTokenRequestEndsTheSubscriptionInProgress(string failing)
         {
-            using (TestServer marketo = new TestServer(request => request.Url.AbsolutePath.Contains("token")
+            using (TestServer marketo = new TestServer(request => request.Url.AbsolutePath.Contains("token") && !failing.Contains("token")
                 ? "{\"access_token\":\"t\",\"token_type\":\"bearer\",\"expires_in\":\"3599\",\"scope\":\"\"}" : null))
             using (PageCalls page = new PageCalls())
             {
@@ -59,7 +61,7 @@ namespace DorsaLia.Tests
                 page.Dashboard.NavEmailIsSelected(1);
                 page.Dashboard.NavSubscribe("bob@example.com");
                 page.Dashboard.NavStartSubscribe();
-                marketo.WaitFor("/rest/v1/leads.json");
+                marketo.WaitFor(failing);
                 for (int i = 0; i < 50 && page.Dashboard.getMarketoInstance().isProcessing(); i++)
                 {
                     Thread.Sleep(100);
@@ -67,6 +69,24 @@ namespace DorsaLia.Tests
                 page.Clear();
                 page.Dashboard.NavemailAlerts();
                 Assert.Contains("emailAlertsDefault2", page.WaitFor("PutInnerJS(SettingsSubPanel"));
+            }
+        }
+
+        [Fact]
+        public void ATokenWithFiveSecondsLeftStillReadsTheSubscription()
+        {
+            using (TestServer marketo = new TestServer(request => request.Url.AbsolutePath.Contains("token")
+                ? "{\"access_token\":\"t\",\"token_type\":\"bearer\",\"expires_in\":\"5\",\"scope\":\"\"}"
+                : "{\"requestId\":\"r\",\"success\":true,\"result\":[{\"id\":7,\"email\":\"bob@example.com\",\"unsubscribed\":true,\"subscribedSSDDashboard\":true}]}"))
+            using (PageCalls page = new PageCalls())
+            {
+                Microsoft.Win32.Registry.SetValue(@"HKEY_CURRENT_USER\Software\NORVENOR\DorsaLia", "MARKETOURL", marketo.Url);
+                Microsoft.Win32.Registry.SetValue(@"HKEY_CURRENT_USER\Software\NORVENOR\DorsaLia", "CurrentEmail", "bob@example.com");
+                Microsoft.Win32.Registry.SetValue(@"HKEY_CURRENT_USER\Software\NORVENOR\DorsaLia", "user_id", 7);
+                page.Dashboard.getMarketoInstance().init(page.Dashboard);
+                page.Dashboard.getEmailAlertsInstance().init(page.Dashboard);
+                page.Dashboard.NavemailAlerts();
+                Assert.Contains("emailCurrent", page.WaitFor("PutInnerJS(SettingsSubPanel"));
             }
         }
     }
