@@ -443,9 +443,10 @@ namespace DorsaLia
         }
 
         /// <summary>
-        /// Normalises an address whose part before the @ holds no letters. It drops a leading
-        /// plus, then a listed country prefix, then any non-digit before the @. Example:
-        /// "+15551234567@host" becomes "5551234567@host". Requires m_current_email to be non-empty.
+        /// Normalises an address whose part before the @ is a phone number: no letters and no two
+        /// neighbouring non-digits. It drops a leading plus, then a listed country prefix, then any
+        /// non-digit before the @. Example: "+15551234567@host" becomes "5551234567@host". Requires
+        /// m_current_email to be non-empty.
         /// </summary>
         private void checkAndFixEmail()
         {
@@ -460,10 +461,11 @@ namespace DorsaLia
 
             //checks is the email prefix is the phone number itself
             index = m_current_email.IndexOf("@");
-            // same stays true unless a letter comes before the @.
+            // same stays true unless a letter, or two neighbouring non-digits, come before the @.
             for (int i = 0; i < index; i++)
             {
-                if (Char.IsLetter(m_current_email[i]))
+                if (Char.IsLetter(m_current_email[i])
+                    || (i + 1 < index && !Char.IsNumber(m_current_email[i]) && !Char.IsNumber(m_current_email[i + 1])))
                 {
                     same = false;
                 }

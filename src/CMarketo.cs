@@ -204,7 +204,7 @@ namespace DorsaLia
                 // expires_in arrives as seconds in a string; five seconds are taken off and the
                 // rest is turned into milliseconds for the timer, e.g. "3600" gives (3600 - 5) *
                 // 1000 = 3595000 ms, so the token is treated as expired just before the service
-                // would reject it. Five seconds or less give 1 ms, the least the timer takes.
+                // would reject it. Five seconds or less give 1 ms: the token serves this call only.
                 m_expires_in                                    = Math.Max((System.Convert.ToDouble( token.expires_in ) - 5) * 1000, 1);
                 m_is_token_expired                              = false;
 
