@@ -62,6 +62,44 @@ namespace DorsaLia.Tests
             }
         }
 
+        [Fact]
+        public void ANewerVersionOfTwoPartsIsFound()
+        {
+            using (TestServer server = new TestServer(request => "<lista><Application_Installer><version>2.0</version><url>setup/x.exe</url></Application_Installer></lista>"))
+            using (PageCalls page = new PageCalls(null, server.Url))
+            {
+                page.Dashboard.NavApplicationUpdateCheck();
+                page.WaitFor(30, "showLightBox(", page.Dashboard.getText("application_update_new_version"));
+            }
+        }
+
+        [Fact]
+        public void AFailedInstallerDownloadIsShownAsFailed()
+        {
+            using (TestServer server = new TestServer(request => request.Url.AbsolutePath.EndsWith(".exe") ? null
+                : "<lista><Application_Installer><version>1.1.0.0</version><url>setup/x.exe</url></Application_Installer></lista>"))
+            using (PageCalls page = new PageCalls(null, server.Url))
+            {
+                Dashboard dashboard = page.Dashboard;
+                dashboard.NavApplicationUpdateCheck();
+                page.WaitFor(30, "showLightBox(", dashboard.getText("application_update_new_version"));
+                dashboard.NavUpdateApplication();
+                page.WaitFor("showLightBox(" + dashboard.getText("text_failed"), dashboard.getText("text_update_download_failed"));
+                Assert.DoesNotContain(page.Lines, l => l.Contains("external.NavInstallUpdate()"));
+            }
+        }
+
+        [Fact]
+        public void AFailedListDownloadShowsItsErrorBox()
+        {
+            using (TestServer server = new TestServer(request => null))
+            using (PageCalls page = new PageCalls(null, server.Url))
+            {
+                page.Dashboard.NavApplicationUpdateCheck();
+                page.WaitFor("showLightBox(" + page.Dashboard.getText("text_failed"), page.Dashboard.getText("error_download"));
+            }
+        }
+
         /// <summary>
         /// A language choice fetches the partners again, as the start does.
         /// </summary>
@@ -192,6 +230,8 @@ namespace DorsaLia.Tests
                 lead(address, true);
                 string mail = PageCalls.WaitForFile(Path.Combine(PageCalls.Record, "emails.jsonl"), address).Split('\n').Last(l => l.Contains(address));
                 Assert.Contains("DorsaLia e-mail alerts confirmation", mail);
+                Assert.Contains("</h2>\\n<p>", mail);
+                Assert.Contains("<p style=\\\"font-size:small\\\">", mail);
                 Assert.Contains(PageCalls.Server + "dashboard/email_alerts/en-US/unsubscribe.html", mail);
 
                 page.Dashboard.NavEmailAlertsOptions();
@@ -223,6 +263,30 @@ namespace DorsaLia.Tests
                 string mail = PageCalls.WaitForFile(Path.Combine(PageCalls.Record, "emails.jsonl"), number + "@sms.example").Split('\n').Last(l => l.Contains(number));
                 Assert.Contains("\"Subject\": \"Hello\"", mail);
                 Assert.Contains(PageCalls.Server + "us.htm", mail);
+            }
+        }
+
+        [Theory]
+        [InlineData("a@example.com")]
+        [InlineData("a1b2@example.com")]
+        public void AnOrdinaryAddressStaysAsTyped(string address)
+        {
+            using (PageCalls page = new PageCalls())
+            {
+                subscribe(page, address);
+                Assert.Equal(address, Registry.GetValue(m_key, "CurrentEmail", null));
+            }
+        }
+
+        [Fact]
+        public void AFailedConfirmationDownloadShowsTheFailure()
+        {
+            using (TestServer server = new TestServer(request => request.Url.AbsolutePath.EndsWith("subject.html") ? null
+                : "<email_alerts><url>http://" + request.Url.Authority + "/email/send</url></email_alerts>"))
+            using (PageCalls page = new PageCalls(null, server.Url))
+            {
+                subscribe(page, "dave@example.com");
+                page.WaitFor("showLightBox(" + page.Dashboard.getText("text_failed"), page.Dashboard.getText("email_alerts_failed"));
             }
         }
 
