@@ -279,9 +279,8 @@ namespace DorsaLia
             }
             catch (Exception)
             {
-                // Any failure while building the page goes to the error view, with the
-                // system-drive value as its argument.
-                m_dashboard.getErrorsInstance().show(iIsSystemDrive);
+                // Any failure while building the page goes to the error view as a general failure.
+                m_dashboard.getErrorsInstance().show((int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED);
             }
         }
 
@@ -317,6 +316,7 @@ namespace DorsaLia
             }
             catch (Exception)
             {
+                iOut = (int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED;
                 m_dashboard.getErrorsInstance().show(iOut);
             }
 
@@ -387,6 +387,7 @@ namespace DorsaLia
             m_info.message = m_dashboard.getText("tooltip_select_usb_drive");
             m_info.button1.name = m_dashboard.getText("but_ok");
             m_info.button1.link = "javascript:hideLightBox();";
+            m_info.button1.disabled = false;
             m_info.show_button1 = true;
             m_info.show_button2 = false;
             m_info.show_progessbar = false;
@@ -443,6 +444,7 @@ namespace DorsaLia
             {
                 //B14616, close the progress bar while error and show error message 
                 m_crypto_erase_usb = false;
+                iOut = (int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED;
                 m_dashboard.getErrorsInstance().show(iOut);
             }
 
@@ -486,6 +488,7 @@ namespace DorsaLia
             {
                 m_info.button1.name = m_dashboard.getText("but_proceed");
                 m_info.button1.link = "javascript:external.NavCryptoEraseProceedUsbDrive();";
+                m_info.button1.disabled = false;
             }
             m_info.show_button1 = true;
             m_info.button2.name = m_dashboard.getText("but_cancel");

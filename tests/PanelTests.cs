@@ -143,6 +143,20 @@ namespace DorsaLia.Tests
         }
 
         [Fact]
+        public void TheUsbProceedIsActiveAfterTheInWindowsDisclaimerWasCancelled()
+        {
+            using (PageCalls page = new PageCalls())
+            {
+                page.Dashboard.NavSelectDevice(1);
+                page.Dashboard.NavCryptoEraseNow();
+                page.WaitFor("setLightBoxButtons(True, Proceed, , True");
+                page.Clear();
+                page.Dashboard.NavCryptoEraseUsbDrive(1);
+                page.WaitFor("showLightBox(", "javascript:external.NavCryptoEraseProceedUsbDrive();, False");
+            }
+        }
+
+        [Fact]
         public void TheUsbPlaceholderAsksForADrive()
         {
             using (PageCalls page = new PageCalls())
