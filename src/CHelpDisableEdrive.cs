@@ -164,16 +164,16 @@ namespace DorsaLia
                     valid = m_dashboard.getCodeHelperInstance().ExtractResource("README.txt", m_usb_directory);
                     Thread.Sleep(1000);
                     // The .reg file is written only if README.txt was extracted. The success text
-                    // is set whatever ExtractResource returns.
+                    // is set only when both were.
                     if (valid)
                     {
-                        m_dashboard.getCodeHelperInstance().ExtractResource("block_eDrive_auto_enable.reg", m_usb_directory);
+                        valid = m_dashboard.getCodeHelperInstance().ExtractResource("block_eDrive_auto_enable.reg", m_usb_directory);
                     }
                     Thread.Sleep(1000);
-                    m_info.title = m_dashboard.getText("text_done_note");
-                    m_info.message = m_dashboard.getText("disable_edrive_succeeded");
+                    m_info.title = m_dashboard.getText(valid ? "text_done_note" : "text_failed");
+                    m_info.message = m_dashboard.getText(valid ? "disable_edrive_succeeded" : "disable_edrive_failed");
                 }
-                catch (IOException)
+                catch (Exception)
                 {
                     m_info.title = m_dashboard.getText("text_failed");
                     m_info.message = m_dashboard.getText("disable_edrive_failed");

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -188,6 +189,24 @@ namespace DorsaLia.Tests
 
                 page.Dashboard.NavDisableEdriveUsbDrive(7);
                 page.WaitFor("showLightBox(", page.Dashboard.getText("disable_edrive_failed"));
+            }
+        }
+
+        /// <summary>
+        /// A full drive (its README.txt is /dev/full) and a write-protected one (a link to the
+        /// read-only /sys) each end in the failure box.
+        /// </summary>
+        [Fact]
+        public void DisableEdriveOnADriveThatCannotBeWrittenFails()
+        {
+            using (PageCalls page = new PageCalls(PageCalls.DrivesFile("usb 1 | R: FULL | R:", "usb 2 | S: LOCKED | S:")))
+            {
+                Process.Start("sh", "-c 'mkdir -p R:/DorsaLia && ln -sfn /dev/full R:/DorsaLia/README.txt && ln -sfn /sys S:'").WaitForExit();
+                page.Dashboard.NavDisableEdriveUsbDrive(1);
+                page.WaitFor("showLightBox(" + page.Dashboard.getText("text_failed"), page.Dashboard.getText("disable_edrive_failed"));
+                page.Clear();
+                page.Dashboard.NavDisableEdriveUsbDrive(2);
+                page.WaitFor("showLightBox(" + page.Dashboard.getText("text_failed"), page.Dashboard.getText("disable_edrive_failed"));
             }
         }
 
