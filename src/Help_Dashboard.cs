@@ -143,11 +143,10 @@ namespace DorsaLia
             {
                 m_report_file = saveFile.FileName;
 
-                generateReport();
-                // This shows a lightbox without a progress bar; it may overwrite, or be
-                // overwritten by, the one the progress thread shows, since both run at about the
-                // same time.
+                // This shows a lightbox without a progress bar before the threads start, so the
+                // one the progress thread shows replaces it.
                 showLightbox();
+                generateReport();
             }
         }
 
@@ -213,7 +212,7 @@ namespace DorsaLia
                     // The report path doubles as the stem for the other two outputs:
                     // "D:\r\rep.csv" gives "D:\r\rep_msinfo.txt" and "D:\r\rep.zip".
                     // LastIndexOf('.') returns -1 when the chosen name has no dot, and Substring
-                    // then throws, which the catch below swallows while iCheck is still 0.
+                    // then throws, which the catch below reports as a failure.
                     m_msinfo_file = m_zip_path = m_report_file;
                     m_msinfo_file = m_report_file.Substring(0, m_msinfo_file.LastIndexOf('.')) + "_msinfo.txt";
                     m_zip_path = m_zip_path.Substring(0, m_zip_path.LastIndexOf('.')) + ".zip";
@@ -221,28 +220,34 @@ namespace DorsaLia
                 }
                 else
                 {
+                    // The chosen file is the msinfo report itself; the zip takes its stem.
+                    m_msinfo_file = m_zip_path = m_report_file;
+                    m_zip_path = m_zip_path.Substring(0, m_zip_path.LastIndexOf('.')) + ".zip";
                     m_dashboard.getSanMiddleInstance().GenerateMSINFOReport(m_report_file);
                 }
             }
             catch (Exception ex)
             {
-                // The error is shown here, and shown again below if iCheck is non-zero.
+                // A failure counts as a non-zero iCheck: the error is shown here and again below.
+                iCheck = (int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED;
                 m_dashboard.getErrorsInstance().show(iCheck);
             }
 
             m_generate_report = false;
 
-            // A non-zero iCheck comes only from GenerateReport; the msinfo-only path always leaves
-            // it 0 and goes on to zip.
+            // A non-zero iCheck comes from GenerateReport or from an exception above; the
+            // msinfo-only path otherwise leaves it 0 and goes on to zip.
             if (iCheck != 0)
             {
                 m_dashboard.getErrorsInstance().show(iCheck);
                 return;
             }
             
-            // Runs on the worker thread. When no supported devices exist, m_msinfo_file and
-            // m_zip_path keep their previous values, so the zip is built from those paths.
-            zipReports();
+            // Runs on the worker thread. A failed zip has shown its error and ends here.
+            if (!zipReports())
+            {
+                return;
+            }
             m_info.title = m_dashboard.getText("but_generate_report_file");
             m_info.message = m_dashboard.getText("help_generate_report_done");
 
@@ -256,7 +261,7 @@ namespace DorsaLia
             m_dashboard.getLightBoxInstance().show(m_info);
         }
 
-        private void zipReports()
+        private bool zipReports()
         {
             try
             { 
@@ -269,14 +274,18 @@ namespace DorsaLia
                 {
                     zip.Password = "<ZIP_PASSWORD>";
                     zip.AddFile(m_report_file);
-                    zip.AddFile(m_msinfo_file);
+                    // Without supported devices the chosen file is the msinfo report: added once.
+                    if (m_msinfo_file != m_report_file)
+                        zip.AddFile(m_msinfo_file);
                     zip.Save(m_zip_path);
                 }
             }
             catch (Exception ex)
             {
-
+                m_dashboard.getErrorsInstance().show((int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED);
+                return false;
             }
+            return true;
         }
     }
 
@@ -569,16 +578,18 @@ namespace DorsaLia
 
             try
             {
-                TextReader textReader = new StreamReader(strFullPath);
-                XmlSerializer deserializer = new XmlSerializer(typeof(chats));
-                XmlReaderSettings settings = new XmlReaderSettings();
-                // DTDs are ignored and external resolution is switched off, so the downloaded file
-                // cannot pull in outside entities during deserialisation.
-                settings.DtdProcessing = DtdProcessing.Ignore;
-                settings.XmlResolver = null;
-                chats msgFile = (chats)deserializer.Deserialize(XmlReader.Create(textReader, settings));
-                textReader.Close();
-                return (msgFile);
+                using (TextReader textReader = new StreamReader(strFullPath))
+                {
+                    XmlSerializer deserializer = new XmlSerializer(typeof(chats));
+                    XmlReaderSettings settings = new XmlReaderSettings();
+                    // DTDs are ignored and external resolution is switched off, so the downloaded
+                    // file cannot pull in outside entities during deserialisation.
+                    settings.DtdProcessing = DtdProcessing.Ignore;
+                    settings.XmlResolver = null;
+                    chats msgFile = (chats)deserializer.Deserialize(XmlReader.Create(textReader, settings));
+                    textReader.Close();
+                    return (msgFile);
+                }
             }
             catch (Exception ex)
             {
@@ -596,14 +607,16 @@ namespace DorsaLia
 
             try
             {
-                TextReader textReader = new StreamReader(strFullPath);
-                XmlSerializer deserializer = new XmlSerializer(typeof(emails));
-                XmlReaderSettings settings = new XmlReaderSettings();
-                settings.DtdProcessing = DtdProcessing.Ignore;
-                settings.XmlResolver = null;
-                emails msgFile = (emails)deserializer.Deserialize(XmlReader.Create(textReader, settings));
-                textReader.Close();
-                return (msgFile);
+                using (TextReader textReader = new StreamReader(strFullPath))
+                {
+                    XmlSerializer deserializer = new XmlSerializer(typeof(emails));
+                    XmlReaderSettings settings = new XmlReaderSettings();
+                    settings.DtdProcessing = DtdProcessing.Ignore;
+                    settings.XmlResolver = null;
+                    emails msgFile = (emails)deserializer.Deserialize(XmlReader.Create(textReader, settings));
+                    textReader.Close();
+                    return (msgFile);
+                }
             }
             catch (Exception ex)
             {

@@ -259,15 +259,31 @@ namespace DorsaLia.Tests
         }
 
         [Fact]
-        public void WithoutASupportedDriveOnlyTheSystemReportIsWritten()
+        public void WithoutASupportedDriveTheSystemReportIsWrittenAndZipped()
         {
             string msinfo = Path.Combine(PageCalls.Record, "system_msinfo.txt");
             File.Delete(msinfo);
+            File.Delete(Path.Combine(PageCalls.Record, "system_msinfo.zip"));
             using (PageCalls page = new PageCalls(PageCalls.DrivesFile("system 64bit=1")))
             {
                 generateReport(page.Dashboard, msinfo);
                 page.WaitFor("showLightBox(", page.Dashboard.getText("help_generate_report_done"));
                 Assert.True(File.Exists(msinfo));
+                using (ZipFile zip = ZipFile.Read(Path.Combine(PageCalls.Record, "system_msinfo.zip")))
+                {
+                    Assert.Equal(new[] { "system_msinfo.txt" }, zip.Entries.Select(e => Path.GetFileName(e.FileName)));
+                }
+            }
+        }
+
+        [Fact]
+        public void AReportWhoseZipCannotBeSavedShowsAnError()
+        {
+            Directory.CreateDirectory(Path.Combine(PageCalls.Record, "blocked.zip"));
+            using (PageCalls page = new PageCalls())
+            {
+                generateReport(page.Dashboard, Path.Combine(PageCalls.Record, "blocked.csv"));
+                page.WaitFor("showLightBox(" + page.Dashboard.getText("text_failed"), page.Dashboard.getText("error_generic"));
             }
         }
 
