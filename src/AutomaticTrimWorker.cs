@@ -48,6 +48,7 @@ namespace DorsaLia
             if (ret != 0)
             {
                 trimLog.AppendLine("Failed to load the engine.dll.");
+                File.AppendAllText(Path.Combine(System.Windows.Forms.Application.StartupPath, "trimLog.txt"), trimLog.ToString());
                 return;
             }
 
@@ -146,7 +147,14 @@ namespace DorsaLia
              {
                  trimLog.AppendLine("trim failed.");
                  trimLog.AppendLine(ex.Message);
-			     File.AppendAllText(Path.Combine(System.Windows.Forms.Application.StartupPath, "trimLog.txt"),trimLog.ToString());
+                 try
+                 {
+			         File.AppendAllText(Path.Combine(System.Windows.Forms.Application.StartupPath, "trimLog.txt"),trimLog.ToString());
+                 }
+                 catch (Exception)
+                 {
+                     // The log itself cannot be written: there is nowhere left to report to.
+                 }
                  System.Windows.Forms.Application.Exit();
              }
         }
@@ -179,7 +187,9 @@ namespace DorsaLia
             if (isWaitForExit)
             {
                 proc.WaitForExit();
+                ret_val = proc.ExitCode == 0;
             }
+            proc.Dispose();
 
             return ret_val;
         }
