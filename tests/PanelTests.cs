@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -149,6 +150,20 @@ namespace DorsaLia.Tests
         }
 
         [Fact]
+        public void TheUsbProceedIsActiveAfterTheInWindowsDisclaimerWasCancelled()
+        {
+            using (PageCalls page = new PageCalls())
+            {
+                page.Dashboard.NavSelectDevice(1);
+                page.Dashboard.NavCryptoEraseNow();
+                page.WaitFor("setLightBoxButtons(True, Proceed, , True");
+                page.Clear();
+                page.Dashboard.NavCryptoEraseUsbDrive(1);
+                page.WaitFor("showLightBox(", "javascript:external.NavCryptoEraseProceedUsbDrive();, False");
+            }
+        }
+
+        [Fact]
         public void TheUsbPlaceholderAsksForADrive()
         {
             using (PageCalls page = new PageCalls())
@@ -180,6 +195,24 @@ namespace DorsaLia.Tests
 
                 page.Dashboard.NavDisableEdriveUsbDrive(7);
                 page.WaitFor("showLightBox(", page.Dashboard.getText("disable_edrive_failed"));
+            }
+        }
+
+        /// <summary>
+        /// A full drive (its README.txt is /dev/full) and a write-protected one (a link to the
+        /// read-only /sys) each end in the failure box.
+        /// </summary>
+        [Fact]
+        public void DisableEdriveOnADriveThatCannotBeWrittenFails()
+        {
+            using (PageCalls page = new PageCalls(PageCalls.DrivesFile("usb 1 | R: FULL | R:", "usb 2 | S: LOCKED | S:")))
+            {
+                Process.Start("sh", "-c 'mkdir -p R:/DorsaLia && ln -sfn /dev/full R:/DorsaLia/README.txt && ln -sfn /sys S:'").WaitForExit();
+                page.Dashboard.NavDisableEdriveUsbDrive(1);
+                page.WaitFor("showLightBox(" + page.Dashboard.getText("text_failed"), page.Dashboard.getText("disable_edrive_failed"));
+                page.Clear();
+                page.Dashboard.NavDisableEdriveUsbDrive(2);
+                page.WaitFor("showLightBox(" + page.Dashboard.getText("text_failed"), page.Dashboard.getText("disable_edrive_failed"));
             }
         }
 
@@ -232,15 +265,31 @@ namespace DorsaLia.Tests
         }
 
         [Fact]
-        public void WithoutASupportedDriveOnlyTheSystemReportIsWritten()
+        public void WithoutASupportedDriveTheSystemReportIsWrittenAndZipped()
         {
             string msinfo = Path.Combine(PageCalls.Record, "system_msinfo.txt");
             File.Delete(msinfo);
+            File.Delete(Path.Combine(PageCalls.Record, "system_msinfo.zip"));
             using (PageCalls page = new PageCalls(PageCalls.DrivesFile("system 64bit=1")))
             {
                 generateReport(page.Dashboard, msinfo);
                 page.WaitFor("showLightBox(", page.Dashboard.getText("help_generate_report_done"));
                 Assert.True(File.Exists(msinfo));
+                using (ZipFile zip = ZipFile.Read(Path.Combine(PageCalls.Record, "system_msinfo.zip")))
+                {
+                    Assert.Equal(new[] { "system_msinfo.txt" }, zip.Entries.Select(e => Path.GetFileName(e.FileName)));
+                }
+            }
+        }
+
+        [Fact]
+        public void AReportWhoseZipCannotBeSavedShowsAnError()
+        {
+            Directory.CreateDirectory(Path.Combine(PageCalls.Record, "blocked.zip"));
+            using (PageCalls page = new PageCalls())
+            {
+                generateReport(page.Dashboard, Path.Combine(PageCalls.Record, "blocked.csv"));
+                page.WaitFor("showLightBox(" + page.Dashboard.getText("text_failed"), page.Dashboard.getText("error_generic"));
             }
         }
 
