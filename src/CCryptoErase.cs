@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Windows.Forms;
 using System.Threading;
 using System.Runtime.InteropServices;   //required for Property change message
@@ -244,7 +245,7 @@ namespace DorsaLia
                         {
                             strUsbDriveList = m_usb_drives_item;
                             strUsbDriveList = strUsbDriveList.Replace("<NUMBER/>", m_dashboard.m_usb_drives_list[0].number.ToString());
-                            strUsbDriveList = strUsbDriveList.Replace("<NAME/>", m_dashboard.m_usb_drives_list[0].name);
+                            strUsbDriveList = strUsbDriveList.Replace("<NAME/>", WebUtility.HtmlEncode(m_dashboard.m_usb_drives_list[0].name));
                             strTmp = strTmp.Replace("<SELECT_USB_DRIVES_OPTION/>", "");
                             strTmp = strTmp.Replace("<CREATE_USB_BUTTON_CLASS/>", "linkButton");
                         }
@@ -257,7 +258,7 @@ namespace DorsaLia
                             {
                                 strUsbDriveTmp = m_usb_drives_item;
                                 strUsbDriveTmp = strUsbDriveTmp.Replace("<NUMBER/>", m_dashboard.m_usb_drives_list[i].number.ToString());
-                                strUsbDriveTmp = strUsbDriveTmp.Replace("<NAME/>", m_dashboard.m_usb_drives_list[i].name);
+                                strUsbDriveTmp = strUsbDriveTmp.Replace("<NAME/>", WebUtility.HtmlEncode(m_dashboard.m_usb_drives_list[i].name));
                                 strUsbDriveList += strUsbDriveTmp;
                             }
                         }

@@ -2,6 +2,7 @@ using Ionic.Zip;
 using Microsoft.Win32;
 using System;
 using System.IO;
+using System.Net;
 using System.Threading;
 
 namespace DorsaLia
@@ -60,7 +61,7 @@ namespace DorsaLia
                     //only 1 USB drive. No need to select a specific drive
                     list = m_usb_drives_item;
                     list = list.Replace("<NUMBER/>", m_dashboard.m_usb_drives_list[0].number.ToString());
-                    list = list.Replace("<NAME/>", m_dashboard.m_usb_drives_list[0].name);
+                    list = list.Replace("<NAME/>", WebUtility.HtmlEncode(m_dashboard.m_usb_drives_list[0].name));
                     htmlPage = htmlPage.Replace("<SELECT_USB_DRIVES_OPTION/>", "");
                     htmlPage = htmlPage.Replace("<CREATE_USB_BUTTON_CLASS/>", "linkButton");
                 }
@@ -73,7 +74,7 @@ namespace DorsaLia
                     {
                         item = m_usb_drives_item;
                         item = item.Replace("<NUMBER/>", m_dashboard.m_usb_drives_list[i].number.ToString());
-                        item = item.Replace("<NAME/>", m_dashboard.m_usb_drives_list[i].name);
+                        item = item.Replace("<NAME/>", WebUtility.HtmlEncode(m_dashboard.m_usb_drives_list[i].name));
                         list += item;
                     }
                 }

@@ -87,10 +87,11 @@ namespace DorsaLia.Tests
         [Fact]
         public void WithoutASupportedDriveOnlyTheUsbPathIsOffered()
         {
-            using (PageCalls page = new PageCalls(PageCalls.DrivesFile("usb 1 | E: NVUSB | E:", "usb 2 | F: BACKUP | F:")))
+            using (PageCalls page = new PageCalls(PageCalls.DrivesFile("usb 1 | E: NVUSB | E:", "usb 2 | F: <b>BACKUP</b> | F:")))
             {
                 page.Dashboard.NavcryptoErase();
-                page.WaitFor("PutInnerJS(ToolsSubPanel", page.Dashboard.getText("crypto_erase_create_usb"), "<option value=\"1\">E: NVUSB</option>", "<option value=\"99\" selected>");
+                page.WaitFor("PutInnerJS(ToolsSubPanel", page.Dashboard.getText("crypto_erase_create_usb"), "<option value=\"1\">E: NVUSB</option>", "<option value=\"99\" selected>",
+                    "<option value=\"2\">F: &lt;b&gt;BACKUP&lt;/b&gt;</option>");
             }
         }
 
@@ -205,8 +206,10 @@ namespace DorsaLia.Tests
         [Fact]
         public void DisableEdriveOnADriveThatCannotBeWrittenFails()
         {
-            using (PageCalls page = new PageCalls(PageCalls.DrivesFile("usb 1 | R: FULL | R:", "usb 2 | S: LOCKED | S:")))
+            using (PageCalls page = new PageCalls(PageCalls.DrivesFile("usb 1 | R: FULL | R:", "usb 2 | S: <b>LOCKED</b> | S:")))
             {
+                page.Dashboard.NavdisableEdrive();
+                page.WaitFor("PutInnerJS(HelpSubPanel", "<option value=\"2\">S: &lt;b&gt;LOCKED&lt;/b&gt;</option>");
                 Process.Start("sh", "-c 'mkdir -p R:/DorsaLia && ln -sfn /dev/full R:/DorsaLia/README.txt && ln -sfn /sys S:'").WaitForExit();
                 page.Dashboard.NavDisableEdriveUsbDrive(1);
                 page.WaitFor("showLightBox(" + page.Dashboard.getText("text_failed"), page.Dashboard.getText("disable_edrive_failed"));
