@@ -872,17 +872,18 @@ namespace DorsaLia
                 return null;
             }
 
+            TextReader tr_reader = null;
             try
             {
-                using (TextReader tr_reader = new StreamReader(strFullPath))
-                {
-                    XmlSerializer serializer = new XmlSerializer(typeof(isv));
-                    isv xmlFile = (isv)serializer.Deserialize(tr_reader);
-                    return xmlFile;
-                }
+                tr_reader = new StreamReader(strFullPath);
+                XmlSerializer serializer = new XmlSerializer(typeof(isv));
+                isv xmlFile = (isv)serializer.Deserialize(tr_reader);
+                tr_reader.Close();
+                return xmlFile;
             }
             catch (System.Exception e)
             {
+                if (tr_reader != null) { tr_reader.Close(); }
                 m_dashboard.getDebugPrintInstance().print("readXML: Exception: " + e.Message);
             }
 

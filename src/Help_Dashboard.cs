@@ -576,23 +576,23 @@ namespace DorsaLia
         {
             m_dashboard.getDebugPrintInstance().print("readChatXML: chats: " + strFullPath);
 
+            TextReader textReader = null;
             try
             {
-                using (TextReader textReader = new StreamReader(strFullPath))
-                {
-                    XmlSerializer deserializer = new XmlSerializer(typeof(chats));
-                    XmlReaderSettings settings = new XmlReaderSettings();
-                    // DTDs are ignored and external resolution is switched off, so the downloaded
-                    // file cannot pull in outside entities during deserialisation.
-                    settings.DtdProcessing = DtdProcessing.Ignore;
-                    settings.XmlResolver = null;
-                    chats msgFile = (chats)deserializer.Deserialize(XmlReader.Create(textReader, settings));
-                    textReader.Close();
-                    return (msgFile);
-                }
+                textReader = new StreamReader(strFullPath);
+                XmlSerializer deserializer = new XmlSerializer(typeof(chats));
+                XmlReaderSettings settings = new XmlReaderSettings();
+                // DTDs are ignored and external resolution is switched off, so the downloaded file
+                // cannot pull in outside entities during deserialisation.
+                settings.DtdProcessing = DtdProcessing.Ignore;
+                settings.XmlResolver = null;
+                chats msgFile = (chats)deserializer.Deserialize(XmlReader.Create(textReader, settings));
+                textReader.Close();
+                return (msgFile);
             }
             catch (Exception ex)
             {
+                if (textReader != null) { textReader.Close(); }
                 m_dashboard.getDebugPrintInstance().print("readChatXML: Exception: " + ex.Message);
             }
 
@@ -605,21 +605,21 @@ namespace DorsaLia
         {
             m_dashboard.getDebugPrintInstance().print("readEmailXML: emails: " + strFullPath);
 
+            TextReader textReader = null;
             try
             {
-                using (TextReader textReader = new StreamReader(strFullPath))
-                {
-                    XmlSerializer deserializer = new XmlSerializer(typeof(emails));
-                    XmlReaderSettings settings = new XmlReaderSettings();
-                    settings.DtdProcessing = DtdProcessing.Ignore;
-                    settings.XmlResolver = null;
-                    emails msgFile = (emails)deserializer.Deserialize(XmlReader.Create(textReader, settings));
-                    textReader.Close();
-                    return (msgFile);
-                }
+                textReader = new StreamReader(strFullPath);
+                XmlSerializer deserializer = new XmlSerializer(typeof(emails));
+                XmlReaderSettings settings = new XmlReaderSettings();
+                settings.DtdProcessing = DtdProcessing.Ignore;
+                settings.XmlResolver = null;
+                emails msgFile = (emails)deserializer.Deserialize(XmlReader.Create(textReader, settings));
+                textReader.Close();
+                return (msgFile);
             }
             catch (Exception ex)
             {
+                if (textReader != null) { textReader.Close(); }
                 m_dashboard.getDebugPrintInstance().print("readEmailXML: Exception: " + ex.Message);
             }
 

@@ -50,26 +50,20 @@ namespace DorsaLia.Tests
             }
         }
 
-        [Fact]
-        public void TheSameVersionIsUpToDate()
+        /// <summary>
+        /// The same version is up to date; a newer one of fewer parts is found.
+        /// </summary>
+        [Theory]
+        [InlineData("1.0.0.0", "application_update_up_to_date", false)]
+        [InlineData("2.0", "application_update_new_version", true)]
+        public void TheListVersionIsComparedAsAVersion(string version, string text, bool notified)
         {
-            using (TestServer server = new TestServer(request => "<lista><Application_Installer><version>1.0.0.0</version><url>setup/x.exe</url></Application_Installer></lista>"))
+            using (TestServer server = new TestServer(request => "<lista><Application_Installer><version>" + version + "</version><url>setup/x.exe</url></Application_Installer></lista>"))
             using (PageCalls page = new PageCalls(null, server.Url))
             {
                 page.Dashboard.NavApplicationUpdateCheck();
-                page.WaitFor(30, "showLightBox(", page.Dashboard.getText("application_update_up_to_date"));
-                Assert.DoesNotContain(page.Lines, l => l.StartsWith("toggleLayerJS(UpdateNotification"));
-            }
-        }
-
-        [Fact]
-        public void ANewerVersionOfTwoPartsIsFound()
-        {
-            using (TestServer server = new TestServer(request => "<lista><Application_Installer><version>2.0</version><url>setup/x.exe</url></Application_Installer></lista>"))
-            using (PageCalls page = new PageCalls(null, server.Url))
-            {
-                page.Dashboard.NavApplicationUpdateCheck();
-                page.WaitFor(30, "showLightBox(", page.Dashboard.getText("application_update_new_version"));
+                page.WaitFor(30, "showLightBox(", page.Dashboard.getText(text));
+                Assert.Equal(notified, page.Lines.Any(l => l.StartsWith("toggleLayerJS(UpdateNotification")));
             }
         }
 
