@@ -175,9 +175,8 @@ namespace DorsaLia
                     }
 
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    string err = ex.ToString();
                 }
             }
 

@@ -57,14 +57,14 @@ namespace DorsaLia
             [DataMember] internal string        status;
         }
 
-        [DataContract] public class Response2
+        [DataContract] public class LeadResponse
         {
             [DataMember] internal string requestId;
-            [DataMember] internal Result2[] result;
+            [DataMember] internal LeadResult[] result;
             [DataMember] internal bool success;
         }
 
-        [DataContract] public class Result2
+        [DataContract] public class LeadResult
         {
             [DataMember] internal int id;
             [DataMember] internal string email;
@@ -160,7 +160,6 @@ namespace DorsaLia
         private string m_token_request = "<basic_url/>oauth/token?grant_type=client_credentials&client_id=<client_id/>&client_secret=<client_secret/>";
         private void getToken()
         {
-            string                  error_string    = "";
             string                  request         = "";
             Token                   token           = new Token();
             HttpWebResponse         httpResponse    = null;
@@ -188,11 +187,10 @@ namespace DorsaLia
                 
                 httpResponse.Close();
             }
-            catch ( Exception exc18 )
+            catch ( Exception ex )
             {
-                error_string = exc18.ToString();
                 httpResponse?.Close();
-                (exc18 as WebException)?.Response?.Close();
+                (ex as WebException)?.Response?.Close();
                 m_is_processing = false;
                 return;
             }
@@ -289,9 +287,8 @@ namespace DorsaLia
                     httpResponse.Close();
                     success                             = response.success;
                 }
-                catch ( Exception exc18 )
+                catch ( Exception )
                 {
-                    string error_string = exc18.ToString();                    
                     m_is_processing = false;
                     return false;
                 }
@@ -342,10 +339,9 @@ namespace DorsaLia
                 getToken();
             }
             
-            string          error_string    = "";
             string          request         = "";
 
-            Response2       response        = new Response2();
+            LeadResponse    response        = new LeadResponse();
             HttpWebResponse httpResponse    = null;
 
             try
@@ -363,8 +359,8 @@ namespace DorsaLia
                 httpResponse        = (HttpWebResponse)httpWebRequest.GetResponse();
                 Stream stream       = httpResponse.GetResponseStream();
                                 
-                var serializer      = new DataContractJsonSerializer(typeof(Response2));
-                response            = (Response2)serializer.ReadObject(stream);
+                var serializer      = new DataContractJsonSerializer(typeof(LeadResponse));
+                response            = (LeadResponse)serializer.ReadObject(stream);
 
                 httpResponse.Close();
 
@@ -387,11 +383,10 @@ namespace DorsaLia
                 }
 
             }
-            catch (Exception exc18)
+            catch (Exception ex)
             {
-                error_string = exc18.ToString();
                 httpResponse?.Close();
-                (exc18 as WebException)?.Response?.Close();
+                (ex as WebException)?.Response?.Close();
                 return false;
             }
 
