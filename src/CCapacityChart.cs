@@ -26,8 +26,8 @@ namespace DorsaLia
         /// </summary>
         public void drawChart()
         {
-            Thread t4 = new Thread(() => drawChartThread());
-            t4.Start();
+            Thread thread = new Thread(() => drawChartThread());
+            thread.Start();
         }
 
         private void drawChartThread()

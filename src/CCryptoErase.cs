@@ -298,10 +298,10 @@ namespace DorsaLia
         {
             m_psid = psid;
 
-            Thread t4 = new Thread(() => proceedInWindowsThread());
-            t4.Start();
-            Thread t5 = new Thread(() => progressInWindowsThread());
-            t5.Start();
+            Thread workerThread = new Thread(() => proceedInWindowsThread());
+            workerThread.Start();
+            Thread progressThread = new Thread(() => progressInWindowsThread());
+            progressThread.Start();
         }
 
         private void proceedInWindowsThread()
@@ -401,10 +401,10 @@ namespace DorsaLia
             // its first check.
             m_crypto_erase_usb = true;
 
-            Thread t4 = new Thread(() => proceedUsbDriveThread());
-            t4.Start();
-            Thread t5 = new Thread(() => showProgressThread());
-            t5.Start();
+            Thread workerThread = new Thread(() => proceedUsbDriveThread());
+            workerThread.Start();
+            Thread progressThread = new Thread(() => showProgressThread());
+            progressThread.Start();
 
 
         }

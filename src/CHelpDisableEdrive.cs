@@ -101,12 +101,12 @@ namespace DorsaLia
             {
                 m_usb_drive_selected = iUsbDrive;
                 m_disable_edrive_usb = true;
-                Thread t = new Thread(() => proceedUsbDriveThread());
-                t.Start();
+                Thread workerThread = new Thread(() => proceedUsbDriveThread());
+                workerThread.Start();
                 // The progress bar runs on its own timer, 101 steps of 50 ms or about 5 seconds,
                 // independent of the actual copying.
-                Thread t2 = new Thread(() => showProgressThread());
-                t2.Start();
+                Thread progressThread = new Thread(() => showProgressThread());
+                progressThread.Start();
             }
         }
         public void usbNotValid()

@@ -166,11 +166,11 @@ namespace DorsaLia
             // Both threads start at once and share m_info and m_generate_report with no lock; the
             // progress thread may read the flag before the worker sets it and then finish after a
             // single pass.
-            Thread newThread = new Thread(() => generateReportThread());
-            newThread.Start();
+            Thread workerThread = new Thread(() => generateReportThread());
+            workerThread.Start();
 
-            Thread thread2 = new Thread(() => progressReportThread());
-            thread2.Start();
+            Thread progressThread = new Thread(() => progressReportThread());
+            progressThread.Start();
         }
 
         private void progressReportThread()
