@@ -156,7 +156,7 @@ namespace DorsaLia
                 {
                     if (isShowTab(i, isSecureDrive))
                     {
-                        m_dashboard.getTooltipsInstance().createTooltip("PartnersButton" + i.ToString(), "", textFromFile(i, false), 100, 0-55);
+                        m_dashboard.getTooltipsInstance().createTooltip("PartnersButton" + i.ToString(), "", textFromFile(i, false), 100, -55);
                     }
                 }
             }
@@ -164,19 +164,19 @@ namespace DorsaLia
             {
                 if (isShowTab(1, isSecureDrive))
                 {
-                    m_dashboard.getTooltipsInstance().createTooltip("PartnersButton1", "", textFromFile(1, false), 100, 0-55);
+                    m_dashboard.getTooltipsInstance().createTooltip("PartnersButton1", "", textFromFile(1, false), 100, -55);
                 }
                 if (isShowTab(2, isSecureDrive))
                 {
-                    m_dashboard.getTooltipsInstance().createTooltip("PartnersButton2", "", textFromFile(2, false), 100, 0-55);
+                    m_dashboard.getTooltipsInstance().createTooltip("PartnersButton2", "", textFromFile(2, false), 100, -55);
                 }
                 if (isShowTab(3, isSecureDrive))
                 {
-                    m_dashboard.getTooltipsInstance().createTooltip("PartnersButton3", "", textFromFile(3, false), 100, 0-55);
+                    m_dashboard.getTooltipsInstance().createTooltip("PartnersButton3", "", textFromFile(3, false), 100, -55);
                 }
                 if (isShowTab(4, isSecureDrive))
                 {
-                    m_dashboard.getTooltipsInstance().createTooltip("PartnersButton4", "", textFromFile(4, false), 100, 0 - 55);
+                    m_dashboard.getTooltipsInstance().createTooltip("PartnersButton4", "", textFromFile(4, false), 100, -55);
                 }
             }
         }
@@ -203,39 +203,37 @@ namespace DorsaLia
 
         string buildCarouselPartners(string strTmp, bool isSecureDrive)
         {
-            string free = m_carousel_html;
-            string free2;
-            string free3 = "";
+            string carousel = m_carousel_html;
+            string item;
+            string items = "";
 
             for (int i = 1; i <= m_total_isv; i++)
             {
-                free2 = m_carousel_item;
-                bool show = false;
-                show = isShowTab(i, isSecureDrive);
-                if (show == true)
+                item = m_carousel_item;
+                if (isShowTab(i, isSecureDrive))
                 {
-                    free2 = free2.Replace("<ID/>", "PartnersButton" + i.ToString());
-                    free2 = free2.Replace("<TEXT/>", textFromFile(i, true));
-                    free2 = free2.Replace("<ICON/>", m_partners_url + getInfo(i) + "/" + PARTNERS_FILE_LOGO);
-                    free2 = free2.Replace("<URL/>", "javascript:external.NavPartner('" + m_partners_url + getInfo(i) + "/" + PARTNERS_FILE_URL + "');");
-                    free3 += free2;
+                    item = item.Replace("<ID/>", "PartnersButton" + i.ToString());
+                    item = item.Replace("<TEXT/>", textFromFile(i, true));
+                    item = item.Replace("<ICON/>", m_partners_url + getInfo(i) + "/" + PARTNERS_FILE_LOGO);
+                    item = item.Replace("<URL/>", "javascript:external.NavPartner('" + m_partners_url + getInfo(i) + "/" + PARTNERS_FILE_URL + "');");
+                    items += item;
                 }
             }
 
-            free = free.Replace("<TEXT_PREV/>", m_dashboard.getText("text_previous"));
-            free = free.Replace("<TEXT_NEXT/>", m_dashboard.getText("text_next"));
-            free = free.Replace("<CAROUSEL_PARTNERS/>", free3);
-            strTmp = strTmp.Replace("<PARTNERS/>", free);
+            carousel = carousel.Replace("<TEXT_PREV/>", m_dashboard.getText("text_previous"));
+            carousel = carousel.Replace("<TEXT_NEXT/>", m_dashboard.getText("text_next"));
+            carousel = carousel.Replace("<CAROUSEL_PARTNERS/>", items);
+            strTmp = strTmp.Replace("<PARTNERS/>", carousel);
             return strTmp;
         }
 
         string build4Partners(string strTmp, bool isSecureDrive)
         {
-            string free;
-            string free3 = "";
+            string feature;
+            string features = "";
             
-            free = m_feature_html;
-            string free4, free5;
+            feature = m_feature_html;
+            string map, link;
 
             bool show = false;
             if (m_isv.isv_position_1 != null && string.Compare(m_isv.isv_position_1.active, "yes", true) == 0)
@@ -254,25 +252,25 @@ namespace DorsaLia
             }
             if (show)
             {
-                free = free.Replace("<CLASS_TEXT/>", "partnersText1");
-                free = free.Replace("<TEXT/>", textFromFile(1, true));
-                free = free.Replace("<CLASS_ICON/>", "partnersIcon1");
-                free = free.Replace("<ICON/>", "<img width='140' height='40' src='" + m_partners_url + getInfo(1) + "/" + PARTNERS_FILE_LOGO + "'>");
-                free = free.Replace("<ID_BUTTON/>", "PartnersButton1");
-                free = free.Replace("<CLASS_BUTTON/>", "partnersButton1");
+                feature = feature.Replace("<CLASS_TEXT/>", "partnersText1");
+                feature = feature.Replace("<TEXT/>", textFromFile(1, true));
+                feature = feature.Replace("<CLASS_ICON/>", "partnersIcon1");
+                feature = feature.Replace("<ICON/>", "<img width='140' height='40' src='" + m_partners_url + getInfo(1) + "/" + PARTNERS_FILE_LOGO + "'>");
+                feature = feature.Replace("<ID_BUTTON/>", "PartnersButton1");
+                feature = feature.Replace("<CLASS_BUTTON/>", "partnersButton1");
 
-                free = free.Replace("<CLASS_BACK/>", "partnersBack1");
-                free4 = m_map_html;
-                free4 = free4.Replace("<MAP_NUMBER/>", "1");
+                feature = feature.Replace("<CLASS_BACK/>", "partnersBack1");
+                map = m_map_html;
+                map = map.Replace("<MAP_NUMBER/>", "1");
 
-                free5 = "javascript:external.NavPartner('" + m_partners_url + getInfo(1) + "/" + PARTNERS_FILE_URL + "');";
-                free4 = free4.Replace("<ON_CLICK/>", "onClick=\"" + free5 + "\"");
-                free = free.Replace("<MAP/>", free4);
+                link = "javascript:external.NavPartner('" + m_partners_url + getInfo(1) + "/" + PARTNERS_FILE_URL + "');";
+                map = map.Replace("<ON_CLICK/>", "onClick=\"" + link + "\"");
+                feature = feature.Replace("<MAP/>", map);
 
-                free3 = free;
+                features = feature;
             }
 
-            free = m_feature_html;
+            feature = m_feature_html;
             show = false;
             if (m_isv.isv_position_2 != null && string.Compare(m_isv.isv_position_2.active, "yes", true) == 0)
             {
@@ -290,25 +288,25 @@ namespace DorsaLia
             }
             if (show)
             {
-                free = free.Replace("<CLASS_TEXT/>", "partnersText2");
-                free = free.Replace("<TEXT/>", textFromFile(2, true));
-                free = free.Replace("<CLASS_ICON/>", "partnersIcon2");
-                free = free.Replace("<ICON/>", "<img width='140' height='40' src='" + m_partners_url + getInfo(2) + "/" + PARTNERS_FILE_LOGO + "'>");
-                free = free.Replace("<ID_BUTTON/>", "PartnersButton2");
-                free = free.Replace("<CLASS_BUTTON/>", "partnersButton2");
+                feature = feature.Replace("<CLASS_TEXT/>", "partnersText2");
+                feature = feature.Replace("<TEXT/>", textFromFile(2, true));
+                feature = feature.Replace("<CLASS_ICON/>", "partnersIcon2");
+                feature = feature.Replace("<ICON/>", "<img width='140' height='40' src='" + m_partners_url + getInfo(2) + "/" + PARTNERS_FILE_LOGO + "'>");
+                feature = feature.Replace("<ID_BUTTON/>", "PartnersButton2");
+                feature = feature.Replace("<CLASS_BUTTON/>", "partnersButton2");
 
-                free = free.Replace("<CLASS_BACK/>", "partnersBack2");
-                free4 = m_map_html;
-                free4 = free4.Replace("<MAP_NUMBER/>", "2");
+                feature = feature.Replace("<CLASS_BACK/>", "partnersBack2");
+                map = m_map_html;
+                map = map.Replace("<MAP_NUMBER/>", "2");
 
-                free5 = "javascript:external.NavPartner('" + m_partners_url + getInfo(2) + "/" + PARTNERS_FILE_URL + "');";
-                free4 = free4.Replace("<ON_CLICK/>", "onClick=\"" + free5 + "\"");
-                free = free.Replace("<MAP/>", free4);
+                link = "javascript:external.NavPartner('" + m_partners_url + getInfo(2) + "/" + PARTNERS_FILE_URL + "');";
+                map = map.Replace("<ON_CLICK/>", "onClick=\"" + link + "\"");
+                feature = feature.Replace("<MAP/>", map);
 
-                free3 += free;
+                features += feature;
             }
 
-            free = m_feature_html;
+            feature = m_feature_html;
             show = false;
             if (m_isv != null && m_isv.isv_position_3 != null && string.Compare(m_isv.isv_position_3.active, "yes", true) == 0)
             {
@@ -326,25 +324,25 @@ namespace DorsaLia
             }
             if (show)
             {
-                free = free.Replace("<CLASS_TEXT/>", "partnersText3");
-                free = free.Replace("<TEXT/>", textFromFile(3, true));
-                free = free.Replace("<CLASS_ICON/>", "partnersIcon3");
-                free = free.Replace("<ICON/>", "<img width='140' height='40' src='" + m_partners_url + getInfo(3) + "/" + PARTNERS_FILE_LOGO + "'>");
-                free = free.Replace("<ID_BUTTON/>", "PartnersButton3");
-                free = free.Replace("<CLASS_BUTTON/>", "partnersButton3");
+                feature = feature.Replace("<CLASS_TEXT/>", "partnersText3");
+                feature = feature.Replace("<TEXT/>", textFromFile(3, true));
+                feature = feature.Replace("<CLASS_ICON/>", "partnersIcon3");
+                feature = feature.Replace("<ICON/>", "<img width='140' height='40' src='" + m_partners_url + getInfo(3) + "/" + PARTNERS_FILE_LOGO + "'>");
+                feature = feature.Replace("<ID_BUTTON/>", "PartnersButton3");
+                feature = feature.Replace("<CLASS_BUTTON/>", "partnersButton3");
 
-                free = free.Replace("<CLASS_BACK/>", "partnersBack3");
-                free4 = m_map_html;
-                free4 = free4.Replace("<MAP_NUMBER/>", "3");
+                feature = feature.Replace("<CLASS_BACK/>", "partnersBack3");
+                map = m_map_html;
+                map = map.Replace("<MAP_NUMBER/>", "3");
 
-                free5 = "javascript:external.NavPartner('" + m_partners_url + getInfo(3) + "/" + PARTNERS_FILE_URL + "');";
-                free4 = free4.Replace("<ON_CLICK/>", "onClick=\"" + free5 + "\"");
-                free = free.Replace("<MAP/>", free4);
+                link = "javascript:external.NavPartner('" + m_partners_url + getInfo(3) + "/" + PARTNERS_FILE_URL + "');";
+                map = map.Replace("<ON_CLICK/>", "onClick=\"" + link + "\"");
+                feature = feature.Replace("<MAP/>", map);
 
-                free3 += free;
+                features += feature;
             }
 
-            free = m_feature_html;
+            feature = m_feature_html;
             show = false;
             if (m_isv.isv_position_4 != null && string.Compare(m_isv.isv_position_4.active, "yes", true) == 0)
             {
@@ -362,25 +360,25 @@ namespace DorsaLia
             }
             if (show)
             {
-                free = free.Replace("<CLASS_TEXT/>", "partnersText4");
-                free = free.Replace("<TEXT/>", textFromFile(4, true));
-                free = free.Replace("<CLASS_ICON/>", "partnersIcon4");
-                free = free.Replace("<ICON/>", "<img width='140' height='40' src='" + m_partners_url + getInfo(4) + "/" + PARTNERS_FILE_LOGO + "'>");
-                free = free.Replace("<ID_BUTTON/>", "PartnersButton4");
-                free = free.Replace("<CLASS_BUTTON/>", "partnersButton4");
+                feature = feature.Replace("<CLASS_TEXT/>", "partnersText4");
+                feature = feature.Replace("<TEXT/>", textFromFile(4, true));
+                feature = feature.Replace("<CLASS_ICON/>", "partnersIcon4");
+                feature = feature.Replace("<ICON/>", "<img width='140' height='40' src='" + m_partners_url + getInfo(4) + "/" + PARTNERS_FILE_LOGO + "'>");
+                feature = feature.Replace("<ID_BUTTON/>", "PartnersButton4");
+                feature = feature.Replace("<CLASS_BUTTON/>", "partnersButton4");
 
-                free = free.Replace("<CLASS_BACK/>", "partnersBack4");
-                free4 = m_map_html;
-                free4 = free4.Replace("<MAP_NUMBER/>", "4");
+                feature = feature.Replace("<CLASS_BACK/>", "partnersBack4");
+                map = m_map_html;
+                map = map.Replace("<MAP_NUMBER/>", "4");
 
-                free5 = "javascript:external.NavPartner('" + m_partners_url + getInfo(4) + "/" + PARTNERS_FILE_URL + "');";
-                free4 = free4.Replace("<ON_CLICK/>", "onClick=\"" + free5 + "\"");
-                free = free.Replace("<MAP/>", free4);
+                link = "javascript:external.NavPartner('" + m_partners_url + getInfo(4) + "/" + PARTNERS_FILE_URL + "');";
+                map = map.Replace("<ON_CLICK/>", "onClick=\"" + link + "\"");
+                feature = feature.Replace("<MAP/>", map);
 
-                free3 += free;
+                features += feature;
             }
 
-            strTmp = strTmp.Replace("<PARTNERS/>", free3); 
+            strTmp = strTmp.Replace("<PARTNERS/>", features); 
 
             return strTmp;
         }
@@ -412,9 +410,8 @@ namespace DorsaLia
 
         void downloadFile(string strURL, string strDestination, bool IsIsvXml)
         {
-            CCodeHelper CodeHelper = m_dashboard.getCodeHelperInstance();
             string error = "";
-            if (CodeHelper.IsConnectionAvailable(strURL, ref error))
+            if (m_dashboard.getCodeHelperInstance().IsConnectionAvailable(strURL, ref error))
             {
                 webClient = new WebClient();
                 if (File.Exists(strDestination))
@@ -783,8 +780,7 @@ namespace DorsaLia
                 {
                     using (StreamReader fs_reader = new StreamReader(filePath))
                     {
-                        string text = fs_reader.ReadToEnd();
-                        return text;
+                        return fs_reader.ReadToEnd();
                     }
                 }
                 catch (IOException)
