@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using DorsaLia;
 
 namespace DorsaLia
 {
@@ -140,7 +139,7 @@ namespace DorsaLia
 				int numOfPartitions = 0;
 				// numOfPartitions is filled by the query; zero partitions is reported separately
 				// because the check would otherwise answer "yes" for an empty disk.
-				bool is4K = is4kAlligned(m_dashboard.m_device_list[m_dashboard.m_selected_device].dl.portId, ref numOfPartitions);
+				bool is4K = is4kAligned(m_dashboard.m_device_list[m_dashboard.m_selected_device].dl.portId, ref numOfPartitions);
 				if (numOfPartitions > 0)
 				{
 					if (is4K) 
@@ -214,9 +213,7 @@ namespace DorsaLia
 				strIndex = "";
 			}
 
-            // Formatting with "{0}" only copies the template text so each row starts from a fresh
-            // set of placeholders.
-            strName = String.Format("{0}", HTML_SUMMARY_ITEM);
+            strName = HTML_SUMMARY_ITEM;
 
 			if ((m_identify_count & 1) == 0)
 			{
@@ -638,16 +635,16 @@ namespace DorsaLia
 					}
 					strValue = strValue.Remove(strValue.Length - 1, 1);
 				}
-				addSummaryRow(64, WORD_64, strValue);
+				addSummaryRow(64, WORD64, strValue);
 
 				wordValue = (ushort)((BitConverter.ToUInt16(buffer, CF_ADVANCED_IDE) & ADV_CURRENT_PIO_MODE_MASK) >> 6);
 				if (wordValue == PIO_MODE_5_SELECTED_VALUE)
 				{
-					addSummaryRow(163, -1, 8, 6, WORD164_8_6, "5");
+					addSummaryRow(163, -1, 8, 6, WORD163_8_6, "5");
 				}
 				else if (wordValue == PIO_MODE_6_SELECTED_VALUE)
 				{
-					addSummaryRow(163, -1, 8, 6, WORD164_8_6, "6");
+					addSummaryRow(163, -1, 8, 6, WORD163_8_6, "6");
 				}
 
 				// The high byte of word 51 is the timing mode.
@@ -744,7 +741,7 @@ namespace DorsaLia
 					addSummaryRow(69, -1, 6, -1, WORD69_6, sv_supported[bitValue]);
 				}
 
-				addSummaryGroup(GROUP_COMMMANDSETSUPPORT);
+				addSummaryGroup(GROUP_COMMANDSETSUPPORT);
 				ushort commandSet = BitConverter.ToUInt16(buffer, COMMAND_SET_SUPPORTED);
 
 				bitValue = (ushort)((commandSet >> NOP_SUPPORTED_BIT) & 1);
@@ -854,7 +851,7 @@ namespace DorsaLia
 				// validity pattern.
 				if ((BitConverter.ToUInt16(buffer, COMMAND_SET_FEATURE_DEFAULT) & 0xC000) == 0x4000)
 				{
-					addSummaryGroup(GROUP_COMMMANDSETENABLED);
+					addSummaryGroup(GROUP_COMMANDSETENABLED);
 					ushort enabled1 = BitConverter.ToUInt16(buffer, SET_FEATURE_ENABLED1);
 
 					bitValue = (ushort)((enabled1 >> NOP_SUPPORTED1_BIT) & 1);
@@ -893,7 +890,7 @@ namespace DorsaLia
 					bitValue = (ushort)((enabled1 >> SMART_FEATURE_ENABLED1_BIT) & 1);
 					addSummaryRow(85, -1, 0, -1, WORD85_0, sv_enabled[bitValue]);
 
-					addSummaryGroup(GROUP_COMMMANDSETSSUPPORT);
+					addSummaryGroup(GROUP_COMMANDSETSSUPPORT);
 					ushort enabled2 = BitConverter.ToUInt16(buffer, SET_FEATURE_ENABLED2);
 
 					bitValue = (ushort)((enabled2 >> DOWNLOAD_MICROCODE_SUPPORTED2_BIT) & 1);
@@ -1039,7 +1036,7 @@ namespace DorsaLia
 						{
 							strSataRevision = "1.5Gbps";
 						}
-						addSummaryRow(76, -1, 3, 1, WORD76_1_3, strSataRevision);
+						addSummaryRow(76, -1, 3, 1, WORD76_3_1, strSataRevision);
 
 						// The negotiated speed is bits 3:1 of word 77, hence the shift by one
 						// before masking; any non-zero value other than 1 or 2 is shown as
@@ -1323,7 +1320,7 @@ namespace DorsaLia
 				// way.
 				if ((extSupported & (1 << EXT_COMMAND_SET_BIT_14)) != 0)
 				{
-					addSummaryGroup(GROUP_EXTENEDCOMMANDS);
+					addSummaryGroup(GROUP_EXTENDEDCOMMANDS);
 
 					bitValue = (ushort)((extSupported >> WR_RD_VFY_FEATURE_SET_SUPPORTED_BIT) & 1);
 					addSummaryRow(119, -1, 1, -1, WORD119_1, sv_supported[bitValue]);
@@ -1350,7 +1347,7 @@ namespace DorsaLia
 				ushort extEnabled = BitConverter.ToUInt16(buffer, EXT_COMMAND_SET_ENABLED);
 				if ((extEnabled & (1 << EXT_COMMAND_SET_BIT_14)) != 0)
 				{
-					addSummaryGroup(GROUP_EXTENEDENABLE);
+					addSummaryGroup(GROUP_EXTENDEDENABLE);
 
 					bitValue = (ushort)((extEnabled >> WR_RD_VFY_FEATURE_SET_ENABLED_BIT) & 1);
 					addSummaryRow(120, -1, 1, -1, WORD119_1, sv_enabled[bitValue]);
@@ -1398,11 +1395,11 @@ namespace DorsaLia
 				{
 					addSummaryGroup(WORD119_4);
 
-					wordValue = BitConverter.ToUInt16(buffer, MINIMUN_NUMBER_OF_BLOCK);
+					wordValue = BitConverter.ToUInt16(buffer, MINIMUM_NUMBER_OF_BLOCK);
 					strValue = String.Format("{0} (0x{1:x})", wordValue, wordValue);
 					addSummaryRow(234, WORD234, strValue);
 
-					wordValue = BitConverter.ToUInt16(buffer, MAXIMUN_NUMBER_OF_BLOCK);
+					wordValue = BitConverter.ToUInt16(buffer, MAXIMUM_NUMBER_OF_BLOCK);
 					strValue = String.Format("{0} (0x{1:x})", wordValue, wordValue);
 					addSummaryRow(235, WORD235, strValue);
 				}
@@ -1445,7 +1442,7 @@ namespace DorsaLia
 
 		public const String WORD60_61 = "# of User Addressable Sectors";
 		public const String WORD63 = "DMA Mode Supported";
-		public const String WORD_64 = "Advanced PIO Modes Supported";
+		public const String WORD64 = "Advanced PIO Modes Supported";
 		public const String WORD65 = "Minimum DMA Cycle Time (ns)";
 		public const String WORD66 = "Recommend DMA Cycle Time (ns)";
 		public const String WORD67 = "Min PIO Cycle Time without IORDY (ns)";
@@ -1461,7 +1458,7 @@ namespace DorsaLia
 		public const String WORD69_14 = "Deterministic Behavior";
 		public const String WORD69_15 = "CFast Specification Supported";
 		public const String WORD75 = "Queue Depth";
-		public const String WORD76_1_3 = "SATA Revision";
+		public const String WORD76_3_1 = "SATA Revision";
 		public const String WORD76_4 = "NCQ Streaming Supported";
 		public const String WORD76_5 = "NCQ Queue Management Cmnd Supported";
 		public const String WORD76_8 = "NCQ Feature Set";
@@ -1574,7 +1571,7 @@ namespace DorsaLia
 		public const String WORD160_11 = "Maximum Current";
 		public const String WORD160_13 = "Power Level 1 Commands";
 		public const String WORD160_15 = "Power Requirement Description";
-		public const String WORD164_8_6 = "PIO Mode Active";
+		public const String WORD163_8_6 = "PIO Mode Active";
 		public const String WORD168 = "Device Nominal Form Factor";
 		public const String WORD169_0 = "TRIM Command";
 
@@ -1595,15 +1592,15 @@ namespace DorsaLia
 
 		// Group information
 		public const String GROUP_ADDSUPPORT = "Additional Supported";
-		public const String GROUP_COMMMANDSETSUPPORT = "Command Set Supported";
+		public const String GROUP_COMMANDSETSUPPORT = "Command Set Supported";
 		public const String GROUP_FEATUREEXTSUPPORT = "Command Set/Feature Supported Extension";
-		public const String GROUP_COMMMANDSETENABLED =	"Command Set/Feature Enabled";
-		public const String GROUP_COMMMANDSETSSUPPORT = "Command Sets Supported";
+		public const String GROUP_COMMANDSETENABLED =	"Command Set/Feature Enabled";
+		public const String GROUP_COMMANDSETSSUPPORT = "Command Sets Supported";
 		public const String GROUP_SATA_SPECIFIC = "SATA-Specific";
 		public const String GROUP_SATA_FEATURES = "SATA Features Supported";
 		public const String GROUP_SATA_FEATURESENABLED = "SATA Features Enabled";
-		public const String GROUP_EXTENEDCOMMANDS = "Extended Commands/Features Supported";
-		public const String GROUP_EXTENEDENABLE = "Extended Commands/Features Enabled";
+		public const String GROUP_EXTENDEDCOMMANDS = "Extended Commands/Features Supported";
+		public const String GROUP_EXTENDEDENABLE = "Extended Commands/Features Enabled";
 
 		public const String UDMA_ACTIVE = "Ultra-DMA Mode Active";
 		public const String DMA_ACTIVE = "DMA Mode Active";
@@ -2006,8 +2003,8 @@ namespace DorsaLia
 
 		public const int TRANSPORT_MINOR_VERSION_NUMBER = 446;
 		public const int EXTENDED_NUMBER_OF_USER_ADDR_SECTORS = 460;
-		public const int MINIMUN_NUMBER_OF_BLOCK = 468;
-		public const int MAXIMUN_NUMBER_OF_BLOCK = 470;
+		public const int MINIMUM_NUMBER_OF_BLOCK = 468;
+		public const int MAXIMUM_NUMBER_OF_BLOCK = 470;
 		public const int INTEGRITY_WORD = 510;
 
 		/// <summary>
@@ -2016,7 +2013,7 @@ namespace DorsaLia
 		/// fails. numofpartitions counts partitions seen so far, so on early return it may be less
 		/// than the total.
 		/// </summary>
-		private bool is4kAlligned(int index, ref int numofpartitions)
+		private bool is4kAligned(int index, ref int numofpartitions)
         {
 			UInt64 offset = 0;
 			try
