@@ -203,7 +203,6 @@ namespace DorsaLia
                 txtReader = new StreamReader(strFullPath);
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(lista));
                 list = (lista)xmlSerializer.Deserialize(txtReader);
-                listaApplication_Installer sa_installer = list.Application_Installer;
                 txtReader.Close();
 
                 return list;
@@ -343,7 +342,7 @@ namespace DorsaLia
                     m_checking_for_updates = false;
                     if (m_is_from_user)
                     {
-                        m_dashboard.getErrorsInstance().show(103);	//Download aborted
+                        m_dashboard.getErrorsInstance().show((int)NativeMethods.FENLAVAN_UTIL_STATUS.ERROR_DOWNLOAD);
                     }
                 }
             }
@@ -353,7 +352,7 @@ namespace DorsaLia
                 {
                     if (return_string == string.Empty)
                     {
-                        m_dashboard.getErrorsInstance().show(89); //No connection
+                        m_dashboard.getErrorsInstance().show((int)NativeMethods.FENLAVAN_UTIL_STATUS.ERROR_NO_INTERNET);
                     }
                     else
                     {
@@ -387,25 +386,23 @@ namespace DorsaLia
         private void downloadListaCompleted(object sender, AsyncCompletedEventArgs e)
         {
             lista list = (e.Error == null) ? readXML(m_lista) : null;
-            listaApplication_Installer sa_installer = new listaApplication_Installer();
             if (list != null)
             {
-                sa_installer = list.Application_Installer;
-                string newVersion  = sa_installer.version;
-                string currVersion = m_current_version;
+                listaApplication_Installer installer = list.Application_Installer;
+                string newVersion  = installer.version;
                 
-                m_new_application_url = m_project_url + sa_installer.url;
+                m_new_application_url = m_project_url + installer.url;
 
-                Version newVersionDec;
-                Version.TryParse(newVersion, out newVersionDec);	//null when not a version, which is never newer
-                Version currVersionDec = new Version(currVersion);
+                Version newVersionNumber;
+                Version.TryParse(newVersion, out newVersionNumber);	//null when not a version, which is never newer
+                Version currVersionNumber = new Version(m_current_version);
                 m_dashboard.getDebugPrintInstance().print("CompletedLista: New application: " + m_new_application_url);
-                m_dashboard.getDebugPrintInstance().print("CompletedLista: Current version: " + currVersion);
+                m_dashboard.getDebugPrintInstance().print("CompletedLista: Current version: " + m_current_version);
                 m_dashboard.getDebugPrintInstance().print("CompletedLista: Lista version: " + newVersion);
-                if (newVersionDec > currVersionDec)
+                if (newVersionNumber > currVersionNumber)
                 {
                     m_is_new_version = true;
-                    m_new_version = sa_installer.version;
+                    m_new_version = installer.version;
                     m_dashboard.getCodeHelperInstance().updateOtherNotifications();
                 }
                 else
@@ -421,7 +418,7 @@ namespace DorsaLia
             }
             else if (m_is_from_user)
             {
-                m_dashboard.getErrorsInstance().show(103);	//Download aborted
+                m_dashboard.getErrorsInstance().show((int)NativeMethods.FENLAVAN_UTIL_STATUS.ERROR_DOWNLOAD);
             }
 			m_checking_for_updates = false;           
         }
