@@ -117,7 +117,6 @@ namespace DorsaLia
 
                 if (foundDrives)
                 {
-                    m_ret = 0;
                     NativeMethods.SysInfo sysInfo = new NativeMethods.SysInfo();
                     
                     m_ret = san.GetSystemInformation(ref sysInfo);

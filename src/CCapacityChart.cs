@@ -32,7 +32,6 @@ namespace DorsaLia
 
         private void drawChartThread()
         {
-            string temp = string.Empty;
             double dTotalFreeSpace = 0;
             double dTotalUsedSpace = 0;
             double dTotalUnallocated = 0;
@@ -86,7 +85,7 @@ namespace DorsaLia
                 m_dashboard.getJavascriptInstance().changeBackgroundColorJS("OtherDot", "#7e4fd0");
                 m_dashboard.getJavascriptInstance().changeBackgroundColorJS("FullDot", "#c44787");
 
-                dTotalCapacity = (double)(disk.size / dTogb);
+                dTotalCapacity = disk.size / dTogb;
                 //read the disk info for compute the free space and the used space and unallocated space in GB
                 for (int i = 0; i < disk.VolumeCount; i++)
                 {
@@ -94,8 +93,8 @@ namespace DorsaLia
                     // Other.
                     if (NativeMethods.VDS_VOLUME_TYPE.VDS_VT_SIMPLE == disk.VolumeInfos[i].type)
                     {
-                        dTotalUsedSpace += (double)(disk.VolumeInfos[i].TotalNumberOfBytes);
-                        dTotalFreeSpace += (double)(disk.VolumeInfos[i].TotalNumberOfFreeBytes);
+                        dTotalUsedSpace += disk.VolumeInfos[i].TotalNumberOfBytes;
+                        dTotalFreeSpace += disk.VolumeInfos[i].TotalNumberOfFreeBytes;
                     }
                 }
 
@@ -110,18 +109,18 @@ namespace DorsaLia
                     {
                         if (-1 == disk.RegionInfos[i].volumeIndex)
                         {
-                            dTotalUnallocated += (double)(disk.RegionInfos[i].ullSize);
+                            dTotalUnallocated += disk.RegionInfos[i].ullSize;
                         }
                     }
                 }
 
-                dFreeToGB = (double)(dTotalFreeSpace / dTogb);
-                dUsedToGB = (double)(dTotalUsedSpace / dTogb);
-                dUnallocatedToGB = (double)(dTotalUnallocated / dTogb);
+                dFreeToGB = dTotalFreeSpace / dTogb;
+                dUsedToGB = dTotalUsedSpace / dTogb;
+                dUnallocatedToGB = dTotalUnallocated / dTogb;
                 // Other is taken before Used is reduced by free space, so it covers whatever
                 // simple volumes and unallocated regions do not. A 100 GB disk with 60 GB of
                 // simple volumes and 10 GB unallocated gives 30 GB Other.
-                dOtherToGB = (double)(dTotalCapacity - dUsedToGB - dUnallocatedToGB);    //Other is always used
+                dOtherToGB = dTotalCapacity - dUsedToGB - dUnallocatedToGB;    //Other is always used
 
                 //2011.1 change not to use dUsedToGB because other partitions usage is not counted
                 dUsedToGB = dUsedToGB - dFreeToGB;   //v1.7.8300.0 change not to use disk.OccupyBytes/dTogb
@@ -180,8 +179,7 @@ namespace DorsaLia
                         iIsFreePct = 100;
                     }
 
-                    temp = m_dashboard.getText("title_total") + ": " + dTotalCapacity.ToString("#,0.00") + "GB";
-                    m_dashboard.getJavascriptInstance().PutInnerJS("TotalTitle", temp);
+                    m_dashboard.getJavascriptInstance().PutInnerJS("TotalTitle", m_dashboard.getText("title_total") + ": " + dTotalCapacity.ToString("#,0.00") + "GB");
 
                     m_dashboard.getJavascriptInstance().PutInnerJS("FreeValue", m_dashboard.getText("text_free") + ": <b>" + dFreeToGB.ToString("#,0.00") + "GB</b>");
                     m_dashboard.getJavascriptInstance().PutInnerJS("UsedValue", m_dashboard.getText("text_used") + ": <b>" + dUsedToGB.ToString("#,0.00") + "GB</b>");

@@ -73,8 +73,8 @@ namespace DorsaLia
         private string getTooltipText(int index, NativeMethods.DiskInfo cur_di)
         {
             string strTooltipText = "";
-            double dFreeSpace = (double)cur_di.VolumeInfos[index].TotalNumberOfFreeBytes / dTogb;
-            double dTotalSpace = (double)cur_di.VolumeInfos[index].TotalNumberOfBytes / dTogb;
+            double dFreeSpace = cur_di.VolumeInfos[index].TotalNumberOfFreeBytes / dTogb;
+            double dTotalSpace = cur_di.VolumeInfos[index].TotalNumberOfBytes / dTogb;
             // The free share of this volume's own size, for example 50 GB free of 200 GB gives
             // 25.0; a zero-byte volume has no free share.
             double dDangerPercentType2 = (dTotalSpace > 0) ? 100 * dFreeSpace / dTotalSpace : 0;
@@ -241,7 +241,7 @@ namespace DorsaLia
                         }
                         else
                         {
-                            double dUnused = ((double)100 * (double)cur_di.VolumeInfos[i].TotalNumberOfFreeBytes) / (double)cur_di.VolumeInfos[i].TotalNumberOfBytes;
+                            double dUnused = (100.0 * cur_di.VolumeInfos[i].TotalNumberOfFreeBytes) / cur_di.VolumeInfos[i].TotalNumberOfBytes;
                             double dUsed = ((double)cur_di.VolumeInfos[i].TotalNumberOfBytes - (double)cur_di.VolumeInfos[i].TotalNumberOfFreeBytes) / cur_di.VolumeInfos[i].TotalNumberOfBytes;
                             unusedPercent[i] = 100.0 * cur_di.VolumeInfos[i].TotalNumberOfBytes / largestVolume;
                             usedPercent[i] = unusedPercent[i] * dUsed;

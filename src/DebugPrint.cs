@@ -27,9 +27,7 @@ namespace DorsaLia
                         // Frame 1 is the method that called print. With fileInfo set to true, the
                         // file name and line come from the debug symbols.
                         StackTrace st = new StackTrace(0, true);
-                        StackFrame sf = new StackFrame();
-
-                        sf = st.GetFrame(1);
+                        StackFrame sf = st.GetFrame(1);
 
                         // Without symbols there is no file name; the class name stands in for it.
                         string strFileName = sf.GetFileName() ?? sf.GetMethod().DeclaringType.Name;

@@ -46,12 +46,12 @@ namespace DorsaLia
 
             if ( startApplication )
             {
-                bool mutextCreated = false;
+                bool mutexCreated = false;
 
                 // Only the first copy creates the named mutex. A later copy shows the open window
                 // and exits instead of starting a second dashboard.
-                Mutex mutex = new Mutex( true, "DorsaLiaMutex", out mutextCreated );
-                if ( !mutextCreated )
+                Mutex mutex = new Mutex( true, "DorsaLiaMutex", out mutexCreated );
+                if ( !mutexCreated )
                 {
                     Dashboard.ShowToFront( System.Windows.Forms.Application.ProductName );
                     return;
