@@ -121,7 +121,7 @@ namespace DorsaLia
                         m_info.button1.link = "javascript:hideLightBox();";
                         m_info.show_button1 = true;
                         m_info.show_button2 = false;
-                        m_info.show_progessbar = false;
+                        m_info.show_progressbar = false;
                         break;
                     }
                 case mUpdateStatus.download_update:
@@ -130,7 +130,7 @@ namespace DorsaLia
                         m_info.message = m_dashboard.getText("text_downloading_updates");
                         m_info.show_button1 = false;
                         m_info.show_button2 = false;
-                        m_info.show_progessbar = true;						
+                        m_info.show_progressbar = true;						
 						break;
                     }
                 case mUpdateStatus.download_completed:
@@ -143,7 +143,7 @@ namespace DorsaLia
                         m_info.button2.name = m_dashboard.getText("but_cancel");
                         m_info.button2.link = "javascript:hideLightBox();";
                         m_info.show_button2 = true;
-                        m_info.show_progessbar = false;
+                        m_info.show_progressbar = false;
                         break;
                     }
                 case mUpdateStatus.network_error:
@@ -154,7 +154,7 @@ namespace DorsaLia
                         m_info.button1.link = "javascript:hideLightBox();";
                         m_info.show_button1 = true;
                         m_info.show_button2 = false;
-                        m_info.show_progessbar = false;
+                        m_info.show_progressbar = false;
                         break;
                     }
                 case mUpdateStatus.launch_failed:
@@ -165,7 +165,7 @@ namespace DorsaLia
                         m_info.button1.link = "javascript:hideLightBox();";
                         m_info.show_button1 = true;
                         m_info.show_button2 = false;
-                        m_info.show_progessbar = false;
+                        m_info.show_progressbar = false;
                         break;
                     }
                 case mUpdateStatus.download_failed:
@@ -177,7 +177,7 @@ namespace DorsaLia
                         m_info.button1.link = "javascript:hideLightBox();";
                         m_info.show_button1 = true;
                         m_info.show_button2 = false;
-                        m_info.show_progessbar = false;
+                        m_info.show_progressbar = false;
                         break;
                     }
             }
@@ -226,7 +226,7 @@ namespace DorsaLia
             m_info.message = m_dashboard.getText("text_checking_for_updates");
             m_info.show_button1 = false;
             m_info.show_button2 = false;
-            m_info.show_progessbar = true;            
+            m_info.show_progressbar = true;            
 			m_dashboard.getLightBoxInstance().show(m_info);
 			
 			for (int i = 0; i <= 100; i ++)

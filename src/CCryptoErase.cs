@@ -341,7 +341,7 @@ namespace DorsaLia
                 m_info.button1.link = "javascript:hideLightBox();javascript:external.NavScanDevices();"; //go back to home screen after psid revert
                 m_info.show_button1 = true;
                 m_info.show_button2 = false;
-                m_info.show_progessbar = false;
+                m_info.show_progressbar = false;
                 m_dashboard.getLightBoxInstance().show(m_info);
             }
         }
@@ -352,7 +352,7 @@ namespace DorsaLia
             m_info.title = m_dashboard.getText("text_in_progress");
             m_info.show_button1 = false;
             m_info.show_button2 = false;
-            m_info.show_progessbar = true;
+            m_info.show_progressbar = true;
             m_dashboard.getLightBoxInstance().show(m_info);
 
             // Updates every 100 ms, about 10 s a pass. At 100 with the erase still running, i is
@@ -391,7 +391,7 @@ namespace DorsaLia
             m_info.button1.disabled = false;
             m_info.show_button1 = true;
             m_info.show_button2 = false;
-            m_info.show_progessbar = false;
+            m_info.show_progressbar = false;
             m_dashboard.getLightBoxInstance().show(m_info);
         }
 
@@ -434,7 +434,7 @@ namespace DorsaLia
             m_info.message = m_dashboard.getText("secure_erase_creating");
             m_info.show_button1 = false;
             m_info.show_button2 = false;
-            m_info.show_progessbar = true;
+            m_info.show_progressbar = true;
             m_dashboard.getLightBoxInstance().show(m_info);
             try
             {
@@ -461,7 +461,7 @@ namespace DorsaLia
                 m_info.button1.link = "javascript:hideLightBox();";
                 m_info.show_button1 = true;
                 m_info.show_button2 = false;
-                m_info.show_progessbar = false;
+                m_info.show_progressbar = false;
                 m_dashboard.getLightBoxInstance().show(m_info);
             }
 
@@ -495,7 +495,7 @@ namespace DorsaLia
             m_info.button2.name = m_dashboard.getText("but_cancel");
             m_info.button2.link = "javascript:hideLightBox();";
             m_info.show_button2 = true;
-            m_info.show_progessbar = false;
+            m_info.show_progressbar = false;
             m_dashboard.getLightBoxInstance().show(m_info);
         }  
  

@@ -257,7 +257,7 @@ namespace DorsaLia
                     m_info.button1.link = "javascript:hideLightBox();window.external.NavStartSubscribe();";
                     m_info.show_button1 = true;
                     m_info.show_button2 = false;
-                    m_info.show_progessbar = false;
+                    m_info.show_progressbar = false;
                     break;
                 case mStatus.unsubscribe:
                     m_info.title = m_dashboard.getText("text_please_note");
@@ -272,7 +272,7 @@ namespace DorsaLia
                     m_info.button1.link = "javascript:hideLightBox();window.external.NavStartUnsubscribe(1);";
                     m_info.button2.name = m_dashboard.getText("but_cancel");
                     m_info.button2.link = "javascript:hideLightBox();window.external.NavStartUnsubscribe(0);";
-                    m_info.show_progessbar = false;
+                    m_info.show_progressbar = false;
                     break;
                 case mStatus.options:
                     option_item = m_dashboard.getCodeHelperInstance().ReadResource(m_resource_options_html);
@@ -335,7 +335,7 @@ namespace DorsaLia
                     m_info.button1.name = m_dashboard.getText("but_ok");
                     m_info.button1.link = "javascript:hideLightBox();";
                     m_info.show_button2 = false;
-                    m_info.show_progessbar = false;
+                    m_info.show_progressbar = false;
                     break;
                 case mStatus.network_error:
                     m_info.title = m_dashboard.getText("text_failed");
@@ -344,7 +344,7 @@ namespace DorsaLia
                     m_info.button1.link = "javascript:hideLightBox();";
                     m_info.show_button1 = true;
                     m_info.show_button2 = false;
-                    m_info.show_progessbar = false;
+                    m_info.show_progressbar = false;
                     break;
                 case mStatus.email_failed:
                     m_info.title = m_dashboard.getText("text_failed");
@@ -355,7 +355,7 @@ namespace DorsaLia
                     m_info.button1.link = "javascript:external.NavStartUnsubscribe(1);hideLightBox();";
                     m_info.show_button1 = true;
                     m_info.show_button2 = false;
-                    m_info.show_progessbar = false;
+                    m_info.show_progressbar = false;
                     break;
                 case mStatus.test_email_failed:
                 // Any status without its own case shows the generic download failure text.
@@ -366,7 +366,7 @@ namespace DorsaLia
                     m_info.button1.link = "javascript:hideLightBox();";
                     m_info.show_button1 = true;
                     m_info.show_button2 = false;
-                    m_info.show_progessbar = false;
+                    m_info.show_progressbar = false;
                     break;
             }
             m_dashboard.getLightBoxInstance().show(m_info);

@@ -30,7 +30,7 @@ namespace DorsaLia
             m_info.button1.link = "javascript:hideLightBox();";
             m_info.show_button1 = true;
             m_info.show_button2 = false;
-            m_info.show_progessbar = false;
+            m_info.show_progressbar = false;
             m_dashboard.getLightBoxInstance().show(m_info);
         }
 

@@ -117,7 +117,7 @@ namespace DorsaLia
             m_info.button1.link = "javascript:hideLightBox();";
             m_info.show_button1 = true;
             m_info.show_button2 = false;
-            m_info.show_progessbar = false;
+            m_info.show_progressbar = false;
             m_dashboard.getLightBoxInstance().show(m_info);
         }
         private void proceedUsbDriveThread()
@@ -148,7 +148,7 @@ namespace DorsaLia
                 m_info.message = m_dashboard.getText("disable_edrive_creating");
                 m_info.show_button1 = false;
                 m_info.show_button2 = false;
-                m_info.show_progessbar = true;
+                m_info.show_progressbar = true;
                 m_dashboard.getLightBoxInstance().show(m_info);
 
                 // The pauses total about 4 seconds and keep the progress light box up while the
@@ -189,7 +189,7 @@ namespace DorsaLia
             m_info.button1.link = "javascript:hideLightBox();";
             m_info.show_button1 = true;
             m_info.show_button2 = false;
-            m_info.show_progessbar = false;
+            m_info.show_progressbar = false;
             m_dashboard.getLightBoxInstance().show(m_info);
             // Cleared last, so a new request can start only after the final light box is shown.
             m_disable_edrive_usb = false;

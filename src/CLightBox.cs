@@ -20,7 +20,7 @@ namespace DorsaLia
             public light_box_button button2;
             public bool show_button1;
             public bool show_button2;
-            public bool show_progessbar;
+            public bool show_progressbar;
         }
 
         private Dashboard m_dashboard;
@@ -35,7 +35,7 @@ namespace DorsaLia
             m_dashboard.getJavascriptInstance().invokeJS("showLightBox", info.title, info.message,
                 info.show_button1, info.button1.name, info.button1.link, info.button1.disabled,
                 info.show_button2, info.button2.name, info.button2.link, info.button2.disabled,
-                info.show_progessbar);
+                info.show_progressbar);
         }
 
         /// <summary>

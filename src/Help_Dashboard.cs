@@ -156,7 +156,7 @@ namespace DorsaLia
             m_info.message = m_dashboard.getText("help_generating_report");
             m_info.show_button1 = false;
             m_info.show_button2 = false;
-            m_info.show_progessbar = false;
+            m_info.show_progressbar = false;
 
             m_dashboard.getLightBoxInstance().show(m_info);
         }
@@ -179,7 +179,7 @@ namespace DorsaLia
             m_info.message = m_dashboard.getText("help_generating_report");
             m_info.show_button1 = false;
             m_info.show_button2 = false;
-            m_info.show_progessbar = true;
+            m_info.show_progressbar = true;
 
             m_dashboard.getLightBoxInstance().show(m_info);
 
@@ -256,7 +256,7 @@ namespace DorsaLia
 
             m_info.show_button1 = true;
             m_info.show_button2 = false;
-            m_info.show_progessbar = false;
+            m_info.show_progressbar = false;
 
             m_dashboard.getLightBoxInstance().show(m_info);
         }
@@ -453,7 +453,7 @@ namespace DorsaLia
                 m_info.button1.link = "javascript:hideLightBox();";
                 m_info.show_button1 = true;
                 m_info.show_button2 = false;
-                m_info.show_progessbar = false;
+                m_info.show_progressbar = false;
                 m_dashboard.getLightBoxInstance().show(m_info);
             }
         }
@@ -506,7 +506,7 @@ namespace DorsaLia
 
                     m_info.show_button1 = true;
                     m_info.show_button2 = false;
-                    m_info.show_progessbar = false;
+                    m_info.show_progressbar = false;
 
                     m_dashboard.getLightBoxInstance().show(m_info);
                 }
@@ -544,7 +544,7 @@ namespace DorsaLia
 
                     m_info.show_button1 = true;
                     m_info.show_button2 = false;
-                    m_info.show_progessbar = false;
+                    m_info.show_progressbar = false;
 
                     m_dashboard.getLightBoxInstance().show(m_info);
                 }
