@@ -226,7 +226,7 @@ namespace DorsaLia
                     m_dashboard.getSanMiddleInstance().GenerateMSINFOReport(m_report_file);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // A failure counts as a non-zero iCheck: the error is shown here and again below.
                 iCheck = (int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED;
@@ -280,7 +280,7 @@ namespace DorsaLia
                     zip.Save(m_zip_path);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 m_dashboard.getErrorsInstance().show((int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED);
                 return false;
